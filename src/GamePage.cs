@@ -4,6 +4,8 @@ using System.Collections;
 using UnityEngine.SceneManagement;
 using JigsawPro;
 using ChildPaintGame;
+using Config = JigsawPro.Config;
+using GameMode = JigsawPro.GameMode;
 /// <summary>
 /// Drives one puzzle level: builds the board for the current game mode and theme, plays the
 /// part-done effect and moves to the win scene once the puzzle is finished.

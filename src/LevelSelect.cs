@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using JigsawPro;
 using ChildPaintGame;
+using Config = JigsawPro.Config;
+using GameMode = JigsawPro.GameMode;
 
 /// <summary>
 /// Level picker: fills both scroll lists and opens the board for the selected mode.

@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using JigsawPro;
 using ChildPaintGame;
+using Config = JigsawPro.Config;
+using GameMode = JigsawPro.GameMode;
 
 /// <summary>
 /// One of two mode toggles, recognised by the object names "Draw" and "Puzzle". It switches the

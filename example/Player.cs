@@ -1,0 +1,144 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// Plays the typed commands: click PATH, tap X Y, drag X1 Y1 X2 Y2, key NAME, wait SECONDS, show [PATH], quit.
+    /// Points are screen pixels; a press lasts a frame, a drag moves over several.
+    /// </summary>
+    public class Player
+    {
+        readonly TextWriter output;
+
+        public Player(TextWriter output)
+        {
+            this.output = output;
+            Host.LogHandler = (type, message) => output.WriteLine(type == LogType.Log ? "log: " + message : type + ": " + message);
+            Host.SceneLoaded += name => output.WriteLine("scene: " + name);
+            Umeng.Analytics.Print = output.WriteLine;
+            AdsManager.Print = output.WriteLine;
+            AudioSource.HostOnSound += (source, what) => output.WriteLine("sound: " + what);
+        }
+
+        /// <summary>Plays one command line; false once the game should end.</summary>
+        public bool Run(string line)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            float F(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
+            switch (words[0])
+            {
+                case "click":
+                    GameObject target = GameObject.Find(string.Join(" ", words.Skip(1)));
+                    if (target == null) output.WriteLine("no active object " + string.Join(" ", words.Skip(1)));
+                    else EventSystem.HostClick(target);
+                    Host.Frame();
+                    break;
+                case "tap":
+                    Drag(new Vector2(F(1), F(2)), new Vector2(F(1), F(2)));
+                    break;
+                case "drag":
+                    Drag(new Vector2(F(1), F(2)), new Vector2(F(3), F(4)));
+                    break;
+                case "key":
+                    Input.HostPressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                    Host.Frame();
+                    break;
+                case "wait":
+                    Host.RunSeconds(F(1));
+                    break;
+                case "show":
+                    output.Write(Show(words.Length > 1 ? string.Join(" ", words.Skip(1)) : null));
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("commands: click PATH, tap X Y, drag X1 Y1 X2 Y2, key NAME, wait SECONDS, show [PATH], quit");
+                    break;
+            }
+            return !Host.QuitRequested;
+        }
+
+        /// <summary>One finger: down at from, moved to to over ten frames, up there.</summary>
+        public static void Drag(Vector2 from, Vector2 to)
+        {
+            Input.HostTouchDown(0, from);
+            Host.Frame();
+            if (from != to)
+            {
+                for (int i = 1; i <= 10; i++)
+                {
+                    Input.HostTouchMove(0, Vector2.Lerp(from, to, i / 10f));
+                    Host.Frame();
+                }
+            }
+            Input.HostTouchUp(0);
+            Host.Frame();
+        }
+
+        /// <summary>The active scene and the active objects below path (every root when null), with what each shows.</summary>
+        public static string Show(string path)
+        {
+            var text = new StringBuilder("scene " + Host.ActiveScene + "\n");
+            if (path == null)
+            {
+                foreach (GameObject root in Host.RootObjects.Where(r => r.activeSelf)) Tree(root.transform, 1, text);
+            }
+            else
+            {
+                GameObject start = GameObject.Find(path);
+                if (start == null) text.Append("  no active object " + path + "\n");
+                else Tree(start.transform, 1, text);
+            }
+            return text.ToString();
+        }
+
+        static void Tree(Transform node, int depth, StringBuilder text)
+        {
+            text.Append(new string(' ', depth * 2)).Append(node.name).Append(Describe(node.gameObject)).Append('\n');
+            foreach (Transform child in node)
+                if (child.gameObject.activeSelf) Tree(child, depth + 1, text);
+        }
+
+        static string Describe(GameObject go)
+        {
+            var parts = new StringBuilder();
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                switch (c)
+                {
+                    case Text t: parts.Append(" text \"" + t.text + "\""); break;
+                    case Image i when i.enabled: parts.Append(" image " + Name(i.sprite) + Tint(i.color)); break;
+                    case RawImage r when r.enabled: parts.Append(" texture " + Name(r.texture)); break;
+                    case SpriteRenderer s: parts.Append((s.enabled ? " sprite " : " hidden sprite ") + Name(s.sprite) + Tint(s.color) + " order " + s.sortingOrder); break;
+                    case LineRenderer l: parts.Append(" line " + l.positionCount + " points" + Tint(l.startColor) + " order " + l.sortingOrder); break;
+                    case Animator a: parts.Append(" state " + (a.HostStateName ?? "-")); break;
+                    case Canvas v when v.overrideSorting: parts.Append(" order " + v.sortingOrder); break;
+                    case Toggle g: parts.Append(g.isOn ? " on" : " off"); break;
+                    case Collider2D d when d.enabled && !(go.transform is RectTransform): parts.Append(" clickable"); break;
+                }
+            }
+            if (go.GetComponent<Selectable>() != null || go.GetComponent<IPointerClickHandler>() != null || go.GetComponent<Collider2D>() != null)
+            {
+                Vector2 at = EventSystem.HostScreenPointOf(go);
+                parts.Append(" at " + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y));
+            }
+            return parts.ToString();
+        }
+
+        static string Name(Sprite sprite) => sprite == null ? "none" : sprite.name + " " + (int)sprite.rect.width + "x" + (int)sprite.rect.height;
+
+        static string Name(Texture texture) => texture == null ? "none" : texture.name + " " + texture.width + "x" + texture.height;
+
+        static string Hex(Color32 c) => "#" + c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + c.a.ToString("X2");
+
+        static string Tint(Color color) => color == Color.white ? "" : " colour " + Hex(color);
+    }
+}

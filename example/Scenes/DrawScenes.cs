@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Example
+{
+    public static class DrawScenes
+    {
+        public static void Register()
+        {
+        }
+    }
+}

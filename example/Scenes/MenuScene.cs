@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Example
+{
+    public static class MenuScene
+    {
+        public static void Register()
+        {
+        }
+    }
+}

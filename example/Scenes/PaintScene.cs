@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Example
+{
+    public static class PaintScene
+    {
+        public static void Register()
+        {
+        }
+    }
+}

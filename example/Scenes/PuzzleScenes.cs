@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Example
+{
+    public static class PuzzleScenes
+    {
+        public static void Register()
+        {
+        }
+    }
+}

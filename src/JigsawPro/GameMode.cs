@@ -1,0 +1,9 @@
+namespace JigsawPro
+{
+    public enum GameMode
+    {
+        ColorBlock,
+        Classic,
+        CakeMode
+    }
+}
