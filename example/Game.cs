@@ -34,8 +34,12 @@ namespace Example
             Host.Build(() =>
             {
                 RegisterButtonImages("AlbumBtn", "MyWorkBtn");
-                foreach (JsonData album in JsonMapper.ToObject(File.ReadAllText(System.IO.Path.Combine(Host.StreamingAssetsFolder, "Album.json"))))
-                    RegisterButtonImages(album["name"].ToString());
+                // The app ships the images of every album it lists: the bundled ones and those the remote Album.json names.
+                string remoteAlbums = remoteFolder == null ? "" : System.IO.Path.Combine(remoteFolder, "paint-assets.example", "Album.json");
+                foreach (string file in new[] { System.IO.Path.Combine(Host.StreamingAssetsFolder, "Album.json"), remoteAlbums })
+                    if (File.Exists(file))
+                        foreach (JsonData album in JsonMapper.ToObject(File.ReadAllText(file)))
+                            if (Resources.Load<BtnImagesAsset>("btnImagesAssetFolder/" + album["name"]) == null) RegisterButtonImages(album["name"].ToString());
                 HomeScenes.Register();
                 MenuScene.Register();
                 PaintScene.Register();

@@ -93,6 +93,26 @@ namespace Example
             return line;
         }
 
+        /// <summary>A silent clip of one second.</summary>
+        public static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+
+        /// <summary>The sound player that every scene holds; the one kept from an earlier scene wins.</summary>
+        public static void SoundManager()
+        {
+            GameObject go = Go("SoundManager");
+            var sound = go.AddComponent<ChildPaintGame.SoundManager>();
+            sound.musicSource = go.AddComponent<AudioSource>();
+            sound.musicSource.clip = Clip("music");
+            sound.musicSource.loop = true;
+            sound.effectSource = go.AddComponent<AudioSource>();
+            sound.effectSource.playOnAwake = false;
+            sound.btnClip = Clip("button");
+            sound.btnClip2 = Clip("button2");
+            sound.clickClip = Clip("click");
+            sound.winClip = Clip("win");
+            sound.popClip = Clip("pop");
+        }
+
         /// <summary>Makes a prefab: not a scene object, nothing runs on it.</summary>
         public static T Prefab<T>(T component) where T : Component
         {

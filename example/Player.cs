@@ -15,16 +15,21 @@ namespace Example
     /// </summary>
     public class Player
     {
-        readonly TextWriter output;
+        static TextWriter output = TextWriter.Null;
 
-        public Player(TextWriter output)
+        static Player()
         {
-            this.output = output;
             Host.LogHandler = (type, message) => output.WriteLine(type == LogType.Log ? "log: " + message : type + ": " + message);
             Host.SceneLoaded += name => output.WriteLine("scene: " + name);
-            Umeng.Analytics.Print = output.WriteLine;
-            AdsManager.Print = output.WriteLine;
+            Umeng.Analytics.Print = line => output.WriteLine(line);
+            AdsManager.Print = line => output.WriteLine(line);
             AudioSource.HostOnSound += (source, what) => output.WriteLine("sound: " + what);
+        }
+
+        /// <summary>Prints to writer what the game logs, each scene switch and the analytics, ad and sound calls.</summary>
+        public Player(TextWriter writer)
+        {
+            output = writer;
         }
 
         /// <summary>Plays one command line; false once the game should end.</summary>
@@ -114,11 +119,14 @@ namespace Example
             {
                 switch (c)
                 {
-                    case Text t: parts.Append(" text \"" + t.text + "\""); break;
-                    case Image i when i.enabled: parts.Append(" image " + Name(i.sprite) + Tint(i.color)); break;
+                    case Text t: parts.Append((t.enabled ? " text \"" : " hidden text \"") + t.text + "\""); break;
+                    case AudioSource u when u.mute: parts.Append(" muted"); break;
+                    case Image i when i.enabled: parts.Append(" image " + Name(i.sprite) + Tint(i.color) + Pixels(i.sprite)); break;
                     case RawImage r when r.enabled: parts.Append(" texture " + Name(r.texture)); break;
                     case SpriteRenderer s: parts.Append((s.enabled ? " sprite " : " hidden sprite ") + Name(s.sprite) + Tint(s.color) + " order " + s.sortingOrder); break;
-                    case LineRenderer l: parts.Append(" line " + l.positionCount + " points" + Tint(l.startColor) + " order " + l.sortingOrder); break;
+                    case LineRenderer l: parts.Append(" line " + l.positionCount + " points" + Tint(l.startColor) + " order " + l.sortingOrder
+                        + (l.positionCount > 0 ? " from " + Mathf.RoundToInt(l.GetPosition(0).x) + "," + Mathf.RoundToInt(l.GetPosition(0).y) : "")
+                        + (l.sharedMaterial != null && l.sharedMaterial.HasProperty("_Color") ? " material" + Tint(l.sharedMaterial.color) : "")); break;
                     case Animator a: parts.Append(" state " + (a.HostStateName ?? "-")); break;
                     case Canvas v when v.overrideSorting: parts.Append(" order " + v.sortingOrder); break;
                     case Toggle g: parts.Append(g.isOn ? " on" : " off"); break;
@@ -130,8 +138,15 @@ namespace Example
                 Vector2 at = EventSystem.HostScreenPointOf(go);
                 parts.Append(" at " + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y));
             }
+            Transform tr = go.transform;
+            if (tr.localScale.x != 1) parts.Append(" scale " + tr.localScale.x.ToString("0.###", CultureInfo.InvariantCulture) + " offset " + Mathf.RoundToInt(tr.localPosition.x) + "," + Mathf.RoundToInt(tr.localPosition.y));
             return parts.ToString();
         }
+
+        /// <summary>The most used colours that a sprite's texture holds besides white and clear (a fill layer's paint, the line art).</summary>
+        static string Pixels(Sprite sprite) => sprite == null || sprite.texture == null ? "" : string.Concat(sprite.texture.GetPixels32()
+            .Where(c => c.a > 0 && !(c.r == 255 && c.g == 255 && c.b == 255)).GroupBy(Hex).OrderByDescending(g => g.Count()).Take(3)
+            .Select(g => " " + g.Key + " x" + g.Count()));
 
         static string Name(Sprite sprite) => sprite == null ? "none" : sprite.name + " " + (int)sprite.rect.width + "x" + (int)sprite.rect.height;
 

@@ -93,8 +93,9 @@ namespace ChildPaintGame
             foreach (var item in list_item)
             {
                 // Centred means within half an interval of 0/360; with intervalAngle 30 that is
-                // below 15 or above 345. Integer division makes 15 from 30 but 7 from 15.
-                if (item.currAngle < intervalAngle / 2 || (360 - item.currAngle) % 360 < intervalAngle / 2)
+                // below 15 or above 345. Integer division makes 15 from 30 but 7 from 15. Hidden
+                // items keep stale angles (item 12 of the colours starts at 0), so only shown ones count.
+                if (item.gameObject.activeSelf && (item.currAngle < intervalAngle / 2 || (360 - item.currAngle) % 360 < intervalAngle / 2))
                 {
                     curId = item.id;
                 }
@@ -219,7 +220,7 @@ namespace ChildPaintGame
             UpdateNextItem(curItem, updateItemNum);
             foreach (var item in list_item)
             {
-                if (item.currAngle < intervalAngle / 2 || (360 - item.currAngle) % 360 < intervalAngle / 2)
+                if (item.gameObject.activeSelf && (item.currAngle < intervalAngle / 2 || (360 - item.currAngle) % 360 < intervalAngle / 2))
                 {
                     curId = item.id;
                     SoundManager.instance.PlayBtnSound2();

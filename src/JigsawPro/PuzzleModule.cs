@@ -137,7 +137,8 @@ namespace JigsawPro
             {
                 return;
             }
-            bool down = Input.touchCount > 0 || Input.GetMouseButton(0);
+            // A touch in its Ended (or Canceled) frame is already up.
+            bool down = Input.touchCount > 0 ? Input.GetTouch(0).phase != TouchPhase.Ended && Input.GetTouch(0).phase != TouchPhase.Canceled : Input.GetMouseButton(0);
             Vector2 point = Input.touchCount > 0 ? Input.GetTouch(0).position : (Vector2)Input.mousePosition;
             if (down && !wasDown)
             {

@@ -72,7 +72,7 @@ namespace UnityEngine
             string rest = url.Substring(scheme).Split('?', '#')[0];
             int slash = rest.IndexOf('/');
             string host = (slash < 0 ? rest : rest.Substring(0, slash)).Split(':')[0].ToLowerInvariant();
-            string rel = slash < 0 ? "" : Uri.UnescapeDataString(rest.Substring(slash + 1));
+            string rel = slash < 0 ? "" : Uri.UnescapeDataString(rest.Substring(slash + 1)).TrimStart('/'); // "host//a" (assetsPath ends in "/") is "host/a", as servers take it
             string hostDir = RemoteRoot == null || host.Length == 0 ? null : System.IO.Path.Combine(RemoteRoot, host);
             if (hostDir == null || !Directory.Exists(hostDir))
             {
