@@ -96,9 +96,10 @@ namespace Example
         /// <summary>A silent clip of one second.</summary>
         public static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 
-        /// <summary>The sound player that every scene holds; the one kept from an earlier scene wins.</summary>
+        /// <summary>The sound player of every scene, unless one is kept from an earlier scene.</summary>
         public static void SoundManager()
         {
+            if (ChildPaintGame.SoundManager.instance != null) return;
             GameObject go = Go("SoundManager");
             var sound = go.AddComponent<ChildPaintGame.SoundManager>();
             sound.musicSource = go.AddComponent<AudioSource>();

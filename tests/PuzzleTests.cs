@@ -123,5 +123,131 @@ namespace Tests
             Play.Run("click Canvas/back");
             Assert.Equal("ThemeSelect", Host.ActiveScene);
         }
+        // Mask1's parts at home: their bounds' corner relative to the 512-pixel board's centre.
+        static readonly Vector3[] Homes = { new Vector3(-256, 0), new Vector3(0, -50), new Vector3(-256, -256), new Vector3(-50, -256) };
+        static readonly Color32[] MaskColours = { new Color32(255, 0, 0, 255), new Color32(0, 255, 0, 255), new Color32(0, 0, 255, 255),
+            new Color32(255, 255, 0, 255), new Color32(255, 0, 255, 255), new Color32(0, 255, 255, 255), new Color32(128, 0, 128, 255),
+            new Color32(128, 128, 128, 255), new Color32(0, 128, 0, 255), new Color32(128, 0, 0, 255), new Color32(128, 255, 0, 255),
+            new Color32(255, 255, 128, 255), new Color32(255, 128, 0, 255), new Color32(128, 255, 128, 255), new Color32(128, 0, 255, 255),
+            new Color32(128, 128, 0, 255) };
+
+        static Transform[] Board()
+        {
+            Play.Run("wait 0.5");
+            return Items("Canvas/jigsaw1-1Puzzle/Parts");
+        }
+
+        static Transform Top(Transform[] parts) => parts.Where(p => p.GetComponent<Collider2D>().enabled).OrderBy(p => p.GetComponent<SpriteRenderer>().sortingOrder).Last();
+
+        /// <summary>Drags the part by a point near its corner to its home, dx screen pixels to the right.</summary>
+        static void DragHome(Transform[] parts, Transform part, float dx = 0)
+        {
+            Vector2 from = Screen(part.position) + new Vector2(10, 10);
+            Vector2 to = Screen(part.parent.TransformPoint(Homes[System.Array.IndexOf(parts, part)])) + new Vector2(10 + dx, 10);
+            Play.Run($"drag {(int)from.x} {(int)from.y} {(int)to.x} {(int)to.y}", "wait 0.1");
+        }
+
+        static void AssertScattered(Transform[] parts)
+        {
+            for (int i = 0; i < parts.Length; i++)
+                Assert.True(Vector3.Distance(parts[i].localPosition, Homes[i]) >= 80 && parts[i].GetComponent<Collider2D>().enabled);
+        }
+
+        [Fact]
+        public void ClassicBoard_CutsMask1IntoFourParts_GreysTheBoard_HidesLoading()
+        {
+            Play.Start("GamePage");
+            Assert.True(GameObject.Find("Canvas/loading") != null);
+            Transform[] parts = Board();
+            Assert.True(GameObject.Find("Canvas/loading") == null);
+            Assert.Equal(new[] { "306x256", "256x306", "256x306", "306x256" }, parts.Select(p => p.GetComponent<SpriteRenderer>().sprite.rect).Select(r => r.width + "x" + r.height));
+            foreach (Transform part in parts)
+            {
+                Assert.NotNull(part.GetComponent<Shadow>());
+                Assert.NotNull(part.GetComponent<PolygonCollider2D>());
+                // Each part keeps only its own mask colour's pixels (a quarter of the mask), the rest clear.
+                Assert.Equal(65536, part.GetComponent<SpriteRenderer>().sprite.texture.GetPixels32().Count(c => c.a == 255));
+            }
+            AssertScattered(parts);
+            // No white in Mask1: the whole (white) picture is faded to grey 0.9, with darker lines between parts.
+            Color32[] board = Find<Image>("Canvas/jigsaw1-1Puzzle/Image").sprite.texture.GetPixels32();
+            Assert.Equal(512 * 512, board.Count(c => c.r == 230 || c.r == 138));
+            Assert.Contains(board, c => c.r == 138);
+        }
+
+        [Fact]
+        public void PartCount_FollowsMaskName_WhiteMaskKeepsPicture()
+        {
+            Play.Start("GamePage");
+            foreach (var (name, count) in new[] { ("Mask2", 6), ("Mask3", 9), ("Mask4", 16) })
+            {
+                // 16 stripes, 32 pixels wide, of the mask colours, under 32 white rows.
+                var texture = new Texture2D(512, 512) { name = name };
+                texture.SetPixels32(Enumerable.Range(0, 512 * 512).Select(k => k / 512 < 480 ? MaskColours[k % 512 / 32] : new Color32(255, 255, 255, 255)).ToArray());
+                LevelManager.Instance.ClassicAlbums[0].Levels[0].Mask = Sprite.Create(texture, new Rect(0, 0, 512, 512), Vector2.zero);
+                Transform[] parts = Board();
+                Assert.Equal(count, parts.Length);
+                Assert.All(parts, p => Assert.Equal(new Vector2(32, 480), p.GetComponent<SpriteRenderer>().sprite.rect.size));
+                Texture2D board = Find<Image>("Canvas/jigsaw1-1Puzzle/Image").sprite.texture;
+                Assert.Equal((255, 230), (board.GetPixels32()[500 * 512 + 40].r, board.GetPixels32()[100 * 512 + 40].r));
+                Host.LoadScene("GamePage");
+                Host.Frame();
+            }
+        }
+
+        [Fact]
+        public void Parts_DroppedAway_Stay_NearHome_Snap_WithEffect_AllHome_Win()
+        {
+            Play.Start("GamePage");
+            Transform[] parts = Board();
+            var page = Object.FindObjectOfType<GamePage>();
+            Transform away = Top(parts);
+            DragHome(parts, away, 200);
+            Assert.Equal(Homes[System.Array.IndexOf(parts, away)].x + 100, away.localPosition.x, 0);
+            Assert.True(away.GetComponent<Collider2D>().enabled && !page.particalEffect.activeSelf);
+
+            Transform first = Top(parts);
+            DragHome(parts, first, 30);
+            Assert.Equal(Homes[System.Array.IndexOf(parts, first)], first.localPosition);
+            Assert.False(first.GetComponent<Collider2D>().enabled);
+            Assert.True(page.particalEffect.activeSelf);
+            Assert.Equal(first.position + new Vector3(80, 90), page.particalEffect.transform.position);
+            Assert.Contains("PlayOneShot click", Play.Output.ToString());
+            Play.Run("wait 0.4");
+            Assert.False(page.particalEffect.activeSelf);
+
+            while (parts.Any(p => p.GetComponent<Collider2D>().enabled)) DragHome(parts, Top(parts));
+            Assert.All(parts, p => Assert.Equal(Homes[System.Array.IndexOf(parts, p)], p.localPosition));
+            Assert.DoesNotContain("PlayOneShot win", Play.Output.ToString());
+            Play.Run("wait 1");
+            Assert.Equal("Vectory", Host.ActiveScene);
+            Assert.Contains("PlayOneShot win", Play.Output.ToString());
+        }
+
+        [Fact]
+        public void Retry_ScattersAgain_Back_OpensLevelSelect_AdCountCycles()
+        {
+            Play.Start("GamePage");
+            Transform[] parts = Board();
+            Transform part = Top(parts);
+            DragHome(parts, part);
+            Assert.False(part.GetComponent<Collider2D>().enabled);
+            Play.Run("click Canvas/Retry");
+            AssertScattered(parts);
+
+            Play.Run("click Canvas/back", "wait 0.6");
+            Assert.Equal("LevelSelect", Host.ActiveScene);
+            int[] counts = new int[4];
+            for (int i = 0; i < 4; i++)
+            {
+                if (i > 0)
+                {
+                    Host.LoadScene("GamePage");
+                    Host.Frame();
+                }
+                counts[i] = PlayerPrefs.GetInt("adCount");
+            }
+            Assert.Equal(new[] { 1, 2, 3, 1 }, counts);
+        }
     }
 }

@@ -19,6 +19,19 @@ namespace Example
             Host.RegisterScene("PaintGamePage", Build);
         }
 
+        /// <summary>Stands in for the pops' animation clips: "showSavePicturePop" or "showMessagePop" brings that pop in, other states keep it out.</summary>
+        public class PopClips : MonoBehaviour
+        {
+            public Animator anim;
+            public GameObject save, message;
+
+            public void LateUpdate()
+            {
+                save.SetActive(anim.HostStateName == "showSavePicturePop");
+                message.SetActive(anim.HostStateName == "showMessagePop");
+            }
+        }
+
         static Image Quiet(Image image)
         {
             image.raycastTarget = false;
@@ -115,18 +128,19 @@ namespace Example
             paint.lineWidthSlider.onValueChanged.AddPersistentListener(paint, "UpdateLineWidth");
             paint.lineWidthText = Kit.Text("lineWidthText", ui, "15", 280, -400);
 
-            // Pops: the animator plays show/hide; their buttons sit clear of the picture.
-            paint.popAnimator = Kit.Animator(Kit.Rect("Pop", ui, 0, 0, 1080, 1920).gameObject);
-            RectTransform save = Kit.Rect("SavePicturePop", paint.popAnimator.transform, 0, 0, 0, 0);
-            RectTransform bg = Kit.Rect("bg", save, 0, 0, 0, 0);
-            RawImage shot = Kit.Rect("RawImage", bg, 0, 0, 512, 512).gameObject.AddComponent<RawImage>();
-            shot.raycastTarget = false;
-            Kit.Rect("line", shot.transform, 0, 0, 512, 512).gameObject.AddComponent<RawImage>().raycastTarget = false;
-            Kit.Button("save", bg, 150, -880, paint, "SaveImage");
-            Kit.Button("close", bg, -150, -880, paint, "HideSavePicturePop");
-            RectTransform message = Kit.Rect("MessagePop", paint.popAnimator.transform, 0, 0, 0, 0);
-            Kit.Button("yes", message, 300, 850, paint, "BackToMainMenu");
-            Kit.Button("no", message, -300, 850, paint, "HideMessagePop");
+            // Pops: PopClips stands in for their show/hide animations.
+            var clips = Kit.Rect("Pop", ui, 0, 0, 0, 0).gameObject.AddComponent<PopClips>();
+            paint.popAnimator = clips.anim = Kit.Animator(clips.gameObject);
+            clips.save = Kit.Rect("SavePicturePop", clips.transform, 0, 0, 0, 0).gameObject;
+            Image bg = Kit.Image("bg", clips.save.transform, 0, 0, 700, 900);
+            RawImage shot = Kit.Rect("RawImage", bg.transform, 0, 50, 512, 512).gameObject.AddComponent<RawImage>();
+            Kit.Rect("line", shot.transform, 0, 0, 512, 512).gameObject.AddComponent<RawImage>();
+            Kit.Button("save", bg.transform, 150, -350, paint, "SaveImage");
+            Kit.Button("close", bg.transform, -150, -350, paint, "HideSavePicturePop");
+            clips.message = Kit.Image("MessagePop", clips.transform, 0, 0, 700, 500).gameObject;
+            Kit.Button("yes", clips.message.transform, 150, -150, paint, "BackToMainMenu");
+            Kit.Button("no", clips.message.transform, -150, -150, paint, "HideMessagePop");
+            clips.LateUpdate();
 
             paint.Loading = Kit.Image("Loading", ui, 0, 0, Screen.width, Screen.height).gameObject;
             Kit.SoundManager();
