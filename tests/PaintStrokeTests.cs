@@ -17,13 +17,14 @@ namespace Tests
         static Color Current => Config.sharedConfig.currentColor;
         static void Same(Color a, Color b) => Assert.True(a == b, a + " vs " + b);
         static void Near(Vector3 a, Vector3 b) => Assert.True(Vector3.Distance(a, b) < 0.01f, a + " vs " + b);
+        static string Sprite(Item item) => item.GetComponent<Image>().sprite.name;
 
-        /// <summary>zw01 opened from the painting menu (128 px drawn 4 units a pixel round the screen's centre), then a mode.</summary>
+        // zw01 opened from the painting menu (128 px, 4 units a pixel round the screen's centre), then a mode.
         static void Open(string mode = null)
         {
             Play.Start("MainMenu");
             Play.Run("wait 1", "tap 270 1410", "wait 1", "tap 190 1450", "wait 1");
-            if (mode != null) Play.Run("click Canvas/ModeScroll/" + mode);
+            if (mode != null) Play.Run("click Canvas/ModeScroll/" + mode, "wait 4");
         }
 
         [Theory]
@@ -32,56 +33,34 @@ namespace Tests
         [InlineData("Assisted", true, false, true, false)]
         [InlineData("Magic", false, false, false, true)]
         [InlineData("Sticker", false, true, true, false)]
-        public void ModeButton_SetsMode_Panels_Pointer_MagicBG_AndTurnsToCentreWithOnSprite(string mode, bool colours, bool stickers, bool pointer, bool magic)
+        public void ModeButton_SetsPanelsPointerMagicBG_TurnsToCentreWithOnSprite(string mode, bool colours, bool stickers, bool pointer, bool magic)
         {
             Open(mode == "Magic" ? "Sticker" : "Magic");
-            Play.Run("wait 4", "click Canvas/ModeScroll/" + mode, "wait 4");
+            Play.Run("click Canvas/ModeScroll/" + mode, "wait 4");
             Assert.Equal(mode, Config.sharedConfig.Mode.ToString());
             Assert.Equal((colours, stickers, pointer, magic),
                 (Active("Canvas/ColorSelectPanel"), Active("Canvas/StickSelectPanel"), Active("Canvas/pointer"), Active("Canvas/MagicModeBG")));
             foreach (Item item in Object.FindObjectOfType<ModeCircleScrollRect>().list_item)
-                Assert.Equal(item.name + (item.name == mode ? "_on" : "_off"), item.GetComponent<Image>().sprite.name);
+                Assert.Equal(item.name + (item.name == mode ? "_on" : "_off"), Sprite(item));
         }
 
         [Fact]
-        public void FreeDrawDrag_OneLinePerDrag_PathPositions_CurrentColour_OrderAboveLast_RecordedForUndo()
+        public void FreeDrawDrags_PathPositions_Colour_OrderAboveLast_ForUndo_CloseMovesSkipped()
         {
             Open("FreeDraw");
-            Play.Run("click Canvas/ColorSelectPanel/ColorScroll/ColorTemplate(Clone)", "drag 400 900 650 950", "drag 400 800 650 800");
+            // The second drag moves 3 pixels a frame: it starts at 412 (10 on) and keeps points more than 4 apart.
+            Play.Run("click Canvas/ColorSelectPanel/ColorScroll/ColorTemplate(Clone)", "drag 400 900 650 950", "drag 400 800 430 800");
             Same(Config.sharedConfig.ColorDict.Values.ElementAt(1), Current);
             LineRenderer[] lines = Strokes;
             Assert.Equal(new[] { 10, 11 }, lines.Select(l => l.sortingOrder));
             Assert.All(lines, l => Assert.True(l.name == "FreeLine(Clone)" && l.startColor == Current && l.endColor == Current));
             Assert.Equal(lines.Select(l => l.gameObject), Paint.HistoryOperations);
-            // The drag starts at its first move (past the 10-pixel threshold); each later move is kept.
             var path = new Path();
             for (int i = 1; i <= 10; i++) path.AddPoint(Vector2.Lerp(new Vector2(-140, -60), new Vector2(110, -10), i / 10f));
-            Vector3[] positions = new Vector3[lines[0].positionCount];
-            lines[0].GetPositions(positions);
-            Assert.Equal(37, positions.Length);
-            for (int i = 0; i < 37; i++) Near(path.GetPositions()[i], positions[i]);
-        }
-
-        [Fact]
-        public void SlowDrag_SkipsPointsWithinMinPointDistance()
-        {
-            Open("FreeDraw");
-            // Moves of 3 pixels: the stroke starts at 412; 415 lies within 4 units of it, 418 is kept, and so on.
-            Play.Run("drag 400 900 430 900");
-            LineRenderer line = Strokes.Single();
-            Assert.Equal(13, line.positionCount);
-            Assert.Equal(new float[] { 412, 418, 424, 430 }, new[] { 0, 4, 8, 12 }.Select(i => Mathf.Round(line.GetPosition(i).x + 540)));
-        }
-
-        [Fact]
-        public void MagicDrag_LineFromMagicTemplate_ReadsThePicture()
-        {
-            Open("Magic");
-            Play.Run("drag 400 900 650 950");
-            LineRenderer line = Strokes.Single();
-            Assert.Equal("MagicLine(Clone)", line.name);
-            Assert.Equal(128, line.material.mainTexture.width);
-            Assert.NotSame(Paint.MagicLineTemplate.material, line.material);
+            Assert.Equal(37, lines[0].positionCount);
+            for (int i = 0; i < 37; i++) Near(path.GetPositions()[i], lines[0].GetPosition(i));
+            Assert.Equal(13, lines[1].positionCount);
+            Assert.Equal(new float[] { 412, 418, 424, 430 }, new[] { 0, 4, 8, 12 }.Select(i => Mathf.Round(lines[1].GetPosition(i).x + 540)));
         }
 
         [Fact]
@@ -92,22 +71,22 @@ namespace Tests
             Play.Run("drag 724 856 644 856");
             LineRenderer line = Strokes.Single();
             Assert.Equal("AssistedLine(Clone)", line.name);
-            Assert.Equal(692 - 540, line.GetPosition(0).x);
-            Assert.Equal(25, line.positionCount);
+            Assert.Equal((692f - 540, 25), (line.GetPosition(0).x, line.positionCount));
             Same(new Color32(0xfe, 0xd8, 0x5d, 255), line.material.GetColor("_Color"));
             Same(Current, line.material.GetColor("_NewColor"));
             Assert.Single(Paint.HistoryOperations);
         }
 
         [Fact]
-        public void SecondFinger_EndsTheStrokeInProgress()
+        public void MagicStroke_ReadsThePicture_SecondFingerEndsIt()
         {
-            Open("FreeDraw");
+            Open("Magic");
             void Step(System.Action input) { input(); Host.Frame(); }
             Step(() => Input.HostTouchDown(0, new Vector2(400, 900)));
             Step(() => Input.HostTouchMove(0, new Vector2(450, 900)));
             Step(() => Input.HostTouchMove(0, new Vector2(500, 900)));
             LineRenderer line = Strokes.Single();
+            Assert.True(line.name == "MagicLine(Clone)" && line.material.mainTexture.width == 128 && Paint.MagicLineTemplate.material.mainTexture == null);
             int count = line.positionCount;
             Step(() => Input.HostTouchDown(1, new Vector2(700, 1000)));
             Assert.Equal(new[] { line.gameObject }, Paint.HistoryOperations);
@@ -120,32 +99,21 @@ namespace Tests
         }
 
         [Fact]
-        public void ColourCarousel_OneButtonPerColour_FirstCurrent_LaidOnArc_ButtonSetsColour()
+        public void ColourCarousel_ButtonPerColour_FirstCurrent_OnArc_TapTurnsToCentre_DragTurnsRing()
         {
             Open();
             var items = Paint.colorCircleScrollRect.list_item;
             Assert.Same(Paint.ColorTemplate, items[0].gameObject);
             Assert.Equal(Config.sharedConfig.ColorDict.Values, items.Select(Of));
             Same(Of(items[0]), Current);
-            // The centre item at 360 degrees, three shown on each side 30 degrees apart, the rest hidden.
-            Assert.Equal(new float[] { 360, 30, 60, 90 }, items.Take(4).Select(i => i.currAngle));
-            Assert.Equal(new float[] { 270, 300, 330 }, items.Skip(52).Select(i => i.currAngle));
+            // Centre at 360, three shown each side 30 degrees apart.
+            Assert.Equal(new float[] { 360, 30, 60, 90, 270, 300, 330 }, items.Where(i => i.gameObject.activeSelf).Select(i => i.currAngle));
             Near(new Vector2(0, 100), ((RectTransform)items[0].transform).anchoredPosition);
-            Assert.Equal(7, items.Count(i => i.gameObject.activeSelf));
-            Paint.OnColorSelected(items[2].gameObject);
-            Same(Of(items[2]), Current);
-        }
-
-        [Fact]
-        public void ColourCarousel_TapTurnsItemToCentre_DragTurnsRingAndCentredBecomesCurrent()
-        {
-            Open();
-            var items = Paint.colorCircleScrollRect.list_item;
             EventSystem.HostClick(items[2].gameObject);
             Host.RunSeconds(4);
             Assert.Equal((360f, 330f), (items[2].currAngle, items[1].currAngle));
             Same(Of(items[2]), Current);
-            // Rightwards by 30 degrees: the previous item comes to the centre.
+            // 30 degrees rightwards: the previous item comes to the centre.
             Play.Run("drag 540 250 840 250");
             Assert.Equal(360f, items[1].currAngle);
             Same(Of(items[1]), Current);
@@ -158,8 +126,7 @@ namespace Tests
         {
             Open();
             CircleScrollRect ring = Paint.colorCircleScrollRect;
-            // A drag event turns the ring by delta * deltaTime * 3 degrees: 14 keeps the first colour
-            // within 15 degrees of the centre; 16 brings the last one to 346.
+            // A move turns delta * deltaTime * 3 degrees: 14 keeps the first colour centred; 16 brings the last to 346.
             var data = new PointerEventData(null) { delta = new Vector2(delta, 0) };
             ring.OnDrag(data);
             ring.OnEndDrag(data);
@@ -168,20 +135,19 @@ namespace Tests
         }
 
         [Fact]
-        public void ModeCarousel_DragTurnsRing_CentredModeSelectedWithOnSprite_SmallMovesIgnored()
+        public void ModeCarousel_DragTurnsRing_CentredSelectedWithOnSprite_SmallMovesIgnored()
         {
             Open();
             var ring = Object.FindObjectOfType<ModeCircleScrollRect>();
             var data = new PointerEventData(null) { delta = new Vector2(3, 0) };
             for (int i = 0; i < 40; i++) ring.OnDrag(data);
             Assert.Equal(360f, ring.list_item[0].currAngle);
+            // Each move turns speed * deltaTime degrees whatever its length; just past 15 the previous mode is centred.
             data.delta = new Vector2(10, 0);
-            // Each move turns speed * deltaTime degrees, whatever its length; just past 15 the previous mode is centred.
             for (int i = (int)(16 / (ring.speed * Time.deltaTime)); i >= 0; i--) ring.OnDrag(data);
             ring.OnEndDrag(data);
             Assert.Equal(GameMode.Sticker, Config.sharedConfig.Mode);
-            Assert.Equal("Sticker_on", ring.list_item[4].GetComponent<Image>().sprite.name);
-            Assert.Equal("Fill_off", ring.list_item[0].GetComponent<Image>().sprite.name);
+            Assert.Equal(("Sticker_on", "Fill_off"), (Sprite(ring.list_item[4]), Sprite(ring.list_item[0])));
         }
 
         [Fact]
@@ -194,11 +160,10 @@ namespace Tests
             EventSystem.HostClick(items[1].gameObject);
             Transform holder = Paint.stickersHolder.transform;
             Assert.Equal(new[] { "sun", "star" }, holder.Cast<Transform>().Select(t => t.GetComponent<Image>().sprite.name));
+            // The pan starts clear of the stickers (they take touches) and counts from 10 pixels on (12, -12).
             Play.Run("click Canvas/zoomIn", "click Canvas/ModeScroll/Fill", "drag 700 1100 760 1040");
-            // Scale 8 against the fitted 4.
             Assert.Equal(new Vector3(2, 2, 0), holder.localScale);
-            // Clear of the stickers (they take touches). The pan counts from where the drag began, past the threshold.
-            Assert.Equal(new Vector3(54, -54, 0), Paint.ImageScaler.transform.localPosition);
+            Near(new Vector3(48, -48, 0), Paint.ImageScaler.transform.localPosition);
             Assert.Equal(Paint.ImageScaler.transform.position, holder.position);
         }
 
@@ -210,7 +175,6 @@ namespace Tests
             for (int i = 4; i <= 8; i++) Near(new Vector3(i * 2.5f, 0, 0), path.GetPositions()[i]);
             path = new Path();
             foreach (var p in new[] { new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 10) }) path.AddPoint(p);
-            // Halfway along the first side the curve bends 0.625 away from the corner.
             Near(new Vector3(5, -0.625f, 0), path.GetPositions()[2]);
         }
     }

@@ -62,12 +62,13 @@ namespace Example
             paint.HistoryBack = Kit.Rect("HistoryBack", scaler, 0, 0, 0, 0).gameObject;
             GameObject svg = Kit.Go("SVG", scaler);
             paint.meshFilter = svg.AddComponent<MeshFilter>();
-            svg.AddComponent<MeshRenderer>();
-            // The line-art layer; each fill layer is a copy of it under HistoryBack.
+            // The SVG's outlines draw above every layer and stroke.
+            svg.AddComponent<MeshRenderer>().sortingOrder = 1000;
+            // The line-art layer at the first layer order; each fill layer and a reopened save is a copy of it under HistoryBack.
             paint.FillingTemplate = Quiet(Kit.Image("FillingTemplate", scaler));
             Canvas layer = paint.FillingTemplate.gameObject.AddComponent<Canvas>();
             layer.overrideSorting = true;
-            layer.sortingOrder = 100;
+            layer.sortingOrder = 10;
             paint.FreeLineTemplate = Kit.Line("FreeLine", scaler);
             paint.MagicLineTemplate = Kit.Line("MagicLine", scaler);
             paint.AssistedLineTemplate = Kit.Line("AssistedLine", scaler);
@@ -107,6 +108,7 @@ namespace Example
             modes.gameObject.AddComponent<Image>().color = Color.clear;
             modes.content = modes.transform;
             modes.list_item = new List<Item>();
+            modes.speed = 60;
             foreach (string mode in Modes)
                 modes.list_item.Add(Kit.Button(mode, modes.transform, 0, 0, paint, "OnSelectMode", mode, 100, 100).gameObject.AddComponent<Item>());
 
