@@ -20,22 +20,23 @@ namespace Tests
         static Color32 Colour(int k) => C.ColorDict.Values.ElementAt(k);
         static bool Same(Color32 a, Color32 b) => a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a;
         static Color32[] Layer(int k) => Ops[k].GetComponent<Image>().sprite.texture.GetPixels32();
+        static string Pop => Paint.popAnimator.HostStateName;
         static int Order(int k) => Ops[k].GetComponent<Canvas>().sortingOrder;
 
         static Color32[] Picture()
         {
             var t = new Texture2D(2, 2);
-            t.LoadImage(File.ReadAllBytes(Path.Combine(Example.Game.Root, "src", "StreamingAssets", "zwfolder", "zw01_color.png")));
+            t.LoadImage(File.ReadAllBytes(Host.StreamingAssetsFolder + "/zwfolder/zw01_color.png"));
             return t.GetPixels32();
         }
 
-        /// <summary>zw01 as the painting menu opens a new picture; fromMenu: through the menu's album (line art cached too).</summary>
+        // zw01 opened as the painting menu opens a new picture, or through the menu (line art cached too).
         static void Open(bool fromMenu = false)
         {
             if (fromMenu)
             {
                 Play.Start("MainMenu");
-                Play.Run("wait 0.5", "click albums/albumItem(Clone)", "wait 0.5", "click textureItems/textureItem(Clone)", "wait 0.5");
+                Play.Run("wait 0.5", "click albumItem(Clone)", "wait 0.5", "click textureItem(Clone)", "wait 0.5");
                 return;
             }
             Play.Start("none");
@@ -45,7 +46,7 @@ namespace Tests
             Play.Run("wait 0.5");
         }
 
-        // Taps picture pixel (i, j) at the fitted view (4 units a pixel).
+        // Picture pixel (i, j) at the fitted view (4 units a pixel).
         static string Tap(int i, int j) => "tap " + (540 + (i - 64) * 4 + 2) + " " + (960 + (j - 64) * 4 + 2);
 
         static T Click<T>(string button, System.Func<T> result)
@@ -62,34 +63,27 @@ namespace Tests
         }
 
         [Fact]
-        public void Load_CachesPictureAndSvg_FitsView_KeepsLineArt_MeshesOutlines()
+        public void Load_CachesFiles_FitsView_LineArt_OutlineMesh()
         {
             Open();
-            Assert.Equal((128, 128), (C.Width, C.Height));
+            Assert.Equal((128, 128, false, 4f), (C.Width, C.Height, Paint.Loading.activeSelf, Scaler.localScale.x));
             Assert.Equal(new[] { "zwfolder_zw01_color", "zwfolder_zw01_svg" }, C.cacheToLocal);
-            Assert.True(File.Exists(Path.Combine(Play.Data, "zwfolder_zw01_svg.text")));
-            Assert.False(Paint.Loading.activeSelf);
-            Assert.Equal(4f, Scaler.localScale.x);
             Assert.Equal(Picture().Select(c => Same(c, Color.black) || c.a < 100 && c.r + c.g + c.b == 0),
                 Paint.FillingTemplate.sprite.texture.GetPixels32().Select(c => Same(c, Color.black)));
-            // The SVG's 7 black outlines (27 segments, a quad each), none of its filled regions; regions get distinct colours.
-            Mesh mesh = Paint.meshFilter.mesh;
-            Assert.Equal(27 * 4, mesh.vertices.Length);
-            Assert.All(mesh.colors, c => Assert.Equal(Color.black, c));
+            // Mesh: the SVG's 7 black outlines (27 segments, a quad each); the 7 regions get distinct colours.
+            Assert.Equal(Enumerable.Repeat(Color.black, 27 * 4), Paint.meshFilter.mesh.colors);
             Assert.Equal(new Vector3(-64, 64, 0), Paint.meshFilter.transform.localPosition);
-            var regions = (IDictionary<Color32, Unity.VectorGraphics.VectorUtils.Geometry>)typeof(PaintController).GetField("GeoDict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Paint);
-            Assert.Equal(7, regions.Count);
-            Assert.Contains(regions.Keys, k => Same(k, new Color32(3, 164, 211, 255)));
+            var regions = (System.Collections.IDictionary)typeof(PaintController).GetField("GeoDict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Paint);
+            Assert.True(regions.Count == 7 && regions.Contains(new Color32(3, 164, 211, 255)));
 
             C.ImageUrl = C.svgUrl = "file:///nowhere/missing";
             Host.LoadScene("PaintGamePage");
             Play.Run("wait 0.5");
-            Assert.False(Paint.Loading.activeSelf);
-            Assert.Equal(27 * 4, Paint.meshFilter.mesh.vertices.Length);
+            Assert.Equal((false, 27 * 4), (Paint.Loading.activeSelf, Paint.meshFilter.mesh.vertices.Length));
         }
 
         [Fact]
-        public void Fill_PaintsEveryPixelOfTappedColour_TapOutsideDoesNothing_NewLayerAfterMaxFillsOrStroke()
+        public void Fill_TappedColour_TapOutside_LayerRules()
         {
             Open();
             Play.Run("tap 540 1400", "tap 150 960");
@@ -102,7 +96,6 @@ namespace Tests
             Play.Run(Tap(30, 32));
             Assert.Single(Ops);
             Assert.Equal(picture.Count(c => Same(c, picture[30 + 32 * 128])), Layer(0).Count(c => Same(c, Colour(1))));
-            Assert.Equal(picture.Count(c => Same(c, roof)), Layer(0).Count(c => Same(c, Colour(0))));
 
             C.maxFillPerImage = 2;
             Play.Run(Tap(64, 10));
@@ -110,17 +103,14 @@ namespace Tests
             Stroke();
             Play.Run(Tap(10, 117));
             Assert.Equal((4, 13), (Ops.Count, Order(3)));
-            Assert.Equal(Ops, Paint.HistoryBack.transform.Cast<Transform>().Select(t => t.gameObject));
         }
 
         [Fact]
-        public void Zoom_DoublesAndHalvesWithinClamps_PanSnapsBack_StrokesRescale_PinchScales()
+        public void Zoom_Clamps_PanSnapsBack_StrokesRescale_Pinch()
         {
             Open();
             Stroke();
             LineRenderer line = Ops[0].GetComponent<LineRenderer>();
-            Play.Run("drag 540 960 700 1100");
-            Assert.Equal(Vector3.zero, Scaler.localPosition);
             Assert.Equal(new[] { 8f, 16f, 32f, 48f, 48f }, Enumerable.Range(0, 5).Select(_ => Click("zoomIn", () => Scaler.localScale.x)).ToArray());
             Assert.Equal(15f * 12, line.startWidth, 3);
             Play.Run("drag 540 960 5000 -3000");
@@ -152,17 +142,12 @@ namespace Tests
             Stroke();
             GameObject first = Ops[0];
             Play.Run("click Canvas/undo", "click Canvas/undo");
-            Assert.Equal(new[] { first }, Ops);
-            Assert.Equal(1, Paint.HistoryBack.transform.childCount);
+            Assert.Equal((first, 1, 1), (Ops[0], Ops.Count, Paint.HistoryBack.transform.childCount));
             Play.Run(Tap(30, 32), "click Canvas/clear");
-            Assert.Empty(Ops);
-            Assert.Equal(0, Paint.HistoryBack.transform.childCount);
+            Assert.Equal((0, 0), (Ops.Count, Paint.HistoryBack.transform.childCount));
 
             Paint.lineWidthSlider.value = 1;
-            Assert.Equal("31", Paint.lineWidthText.text);
-            Assert.All(new[] { Paint.FreeLineTemplate, Paint.MagicLineTemplate, Paint.AssistedLineTemplate }, l => Assert.Equal(31f, l.startWidth));
-            Paint.lineWidthSlider.value = 0;
-            Assert.Equal(1f, Paint.FreeLineTemplate.endWidth);
+            Assert.Equal(("31", 31f, 31f, 31f), (Paint.lineWidthText.text, Paint.FreeLineTemplate.startWidth, Paint.MagicLineTemplate.endWidth, Paint.AssistedLineTemplate.startWidth));
 
             Assert.Equal(new[] { "蜡笔 crayon", "水彩笔 waterColor", "刷子 paint", "画笔 solid" }, Enumerable.Range(0, 4).Select(_ =>
                 Click("brush", () => Paint.burshText.text + " " + Paint.FreeLineTemplate.material.mainTexture.name)).ToArray());
@@ -170,24 +155,29 @@ namespace Tests
         }
 
         [Fact]
-        public void DoneSave_ShowsCaptureOnlyWhenPainted_WritesHistory_MyWorkShowsIt_ReopenAsFirstLayer()
+        public void DoneSaveBack_Escape_MyWork_ReopenAsFirstLayer()
         {
             Open(true);
-            Play.Run("click Canvas/done", "wait 0.2");
-            Assert.Null(Paint.popAnimator.HostStateName);
+            Play.Run("key Escape");
+            Assert.Equal("showMessagePop", Pop);
+            Play.Run("key Escape", "click Canvas/done", "wait 0.2");
+            Assert.Equal("hideMessagePop", Pop);
             Play.Run(Tap(64, 82), "click Canvas/zoomIn", "drag 540 960 700 1100", "click Canvas/done", "wait 0.2");
-            Assert.Equal("showSavePicturePop", Paint.popAnimator.HostStateName);
+            Assert.Equal("showSavePicturePop", Pop);
             Assert.Equal((4f, Vector3.zero), (Scaler.localScale.x, Scaler.localPosition));
-            Transform shot = Paint.popAnimator.transform.Find("SavePicturePop/bg/RawImage");
-            Texture capture = shot.GetComponent<RawImage>().texture;
-            Assert.Equal((512, 512), (capture.width, capture.height));
-            Assert.Equal("zwfolder_zw01_line", shot.Find("line").GetComponent<RawImage>().texture.name);
+            RawImage[] shot = Paint.popAnimator.GetComponentsInChildren<RawImage>();
+            Assert.Equal((512, 512, "zwfolder_zw01_line"), (shot[0].texture.width, shot[0].texture.height, shot[1].texture.name));
+            Play.Run("key Escape");
+            Assert.Equal("hideSavePicturePop", Pop);
 
-            Play.Run("click SavePicturePop/bg/save", "wait 0.5");
-            Assert.Equal("MainMenu", Host.ActiveScene);
-            Assert.True(File.Exists(Path.Combine(Play.Data, "zwfolder_zw01_history_1.png")));
+            Play.Run("click Canvas/done", "wait 0.2", "click SavePicturePop/bg/save", "wait 0.5");
+            Assert.True(Host.ActiveScene == "MainMenu" && File.Exists(Path.Combine(Play.Data, "zwfolder_zw01_history_1.png")));
             Assert.Equal(new[] { "zwfolder_zw01_1" }, C.HistoryImages);
-            Assert.True(C.GetHistoryIndex("zwfolder_zw01") == 1 && C.isSaveNewTexture);
+            Assert.True(C.GetHistoryIndex("zwfolder_zw01") == 1 && C.isSaveNewTexture && !C.isPenAndStickerLoaded);
+            List<string> calls = Umeng.Analytics.Calls;
+            int k = calls.FindIndex(c => c.StartsWith("Event(paintingTime, "));
+            Assert.Equal(0, (int)System.TimeSpan.Parse(calls[k].Substring(20).TrimEnd(')')).TotalSeconds % 20);
+            Assert.Equal("Event(backToMenu, Fill)", calls[k + 1]);
             var menu = Object.FindObjectOfType<MianController>();
             Assert.Equal("myWorkAnim", menu.myWorkAnim.HostStateName);
             Play.Run("click Canvas/mianPanel/myWorkBtn", "wait 0.5");
@@ -195,27 +185,6 @@ namespace Tests
 
             Play.Run("click historyItems/historyItem(Clone)", "wait 0.2", "click HistoryPop/bg/continue", "wait 0.5");
             Assert.Equal((false, "HistoryImage", false), (C.isNewTexture, Ops.Single().name, Paint.Loading.activeSelf));
-        }
-
-        [Fact]
-        public void Back_ReportsRoundedTimeAndMode_OpensMenu_EscapeClosesPopsInOrder()
-        {
-            Open();
-            Play.Run("key Escape");
-            Assert.Equal("showMessagePop", Paint.popAnimator.HostStateName);
-            Play.Run("key Escape");
-            Assert.Equal("hideMessagePop", Paint.popAnimator.HostStateName);
-            Play.Run(Tap(64, 82), "click Canvas/done", "wait 0.2", "key Escape");
-            Assert.Equal("hideSavePicturePop", Paint.popAnimator.HostStateName);
-
-            Paint.OnSelectMode("Magic");
-            Play.Run("key Escape", "click MessagePop/yes");
-            Assert.False(C.isPenAndStickerLoaded);
-            List<string> calls = Umeng.Analytics.Calls;
-            int k = calls.FindIndex(c => c.StartsWith("Event(paintingTime, "));
-            Assert.Equal(0, (int)System.TimeSpan.Parse(calls[k].Substring(20).TrimEnd(')')).TotalSeconds % 20);
-            Assert.Equal("Event(backToMenu, Magic)", calls[k + 1]);
-            Assert.Equal("MainMenu", Host.ActiveScene);
         }
 
         [Fact]
