@@ -82,6 +82,16 @@ namespace Example
             return button;
         }
 
+        /// <summary>Stands in for a pop animator's clips: each child pop shows while the state played is "show" + its name.</summary>
+        public class PopClips : MonoBehaviour
+        {
+            public void LateUpdate()
+            {
+                string state = GetComponent<Animator>().HostStateName;
+                foreach (Transform pop in transform) pop.gameObject.SetActive(state == "show" + pop.name);
+            }
+        }
+
         /// <summary>An animator that keeps the state played.</summary>
         public static Animator Animator(GameObject go) => go.AddComponent<Animator>();
 

@@ -12,14 +12,6 @@ namespace Example
             Host.RegisterScene("MainMenu", BuildMainMenu);
         }
 
-        /// <summary>Stands in for the pop's two animation clips: "showHistoryPop" brings HistoryPop in, any other state keeps it out.</summary>
-        public class PopClips : MonoBehaviour
-        {
-            public Animator anim;
-            public GameObject pop;
-            void LateUpdate() => pop.SetActive(anim.HostStateName == "showHistoryPop");
-        }
-
         static void BuildMainMenu()
         {
             Transform canvas = Kit.Screen(out _).transform;
@@ -65,10 +57,7 @@ namespace Example
             Kit.Button("continue", bg.transform, -200, -450, menu, "HistoryPop_continueBtn", null, 300, 140);
             Kit.Button("delete", bg.transform, 200, -450, menu, "HistoryPop_deleteBtn", null, 300, 140);
             Kit.Button("close", bg.transform, 400, 550, menu, "HideHistoryPop");
-            var clips = pops.gameObject.AddComponent<PopClips>();
-            clips.anim = menu.popAnim;
-            clips.pop = pop.gameObject;
-            pop.gameObject.SetActive(false);
+            pops.gameObject.AddComponent<Kit.PopClips>().LateUpdate();
 
             menu.loading = Kit.Image("loading", canvas, 0, 0, 1080, 1920, Kit.Blank("loading")).gameObject;
 

@@ -19,19 +19,6 @@ namespace Example
             Host.RegisterScene("PaintGamePage", Build);
         }
 
-        /// <summary>Stands in for the pops' animation clips: "showSavePicturePop" or "showMessagePop" brings that pop in, other states keep it out.</summary>
-        public class PopClips : MonoBehaviour
-        {
-            public Animator anim;
-            public GameObject save, message;
-
-            public void LateUpdate()
-            {
-                save.SetActive(anim.HostStateName == "showSavePicturePop");
-                message.SetActive(anim.HostStateName == "showMessagePop");
-            }
-        }
-
         static Image Quiet(Image image)
         {
             image.raycastTarget = false;
@@ -131,17 +118,17 @@ namespace Example
             paint.lineWidthText = Kit.Text("lineWidthText", ui, "15", 280, -400);
 
             // Pops: PopClips stands in for their show/hide animations.
-            var clips = Kit.Rect("Pop", ui, 0, 0, 0, 0).gameObject.AddComponent<PopClips>();
-            paint.popAnimator = clips.anim = Kit.Animator(clips.gameObject);
-            clips.save = Kit.Rect("SavePicturePop", clips.transform, 0, 0, 0, 0).gameObject;
-            Image bg = Kit.Image("bg", clips.save.transform, 0, 0, 700, 900);
+            RectTransform pops = Kit.Rect("Pop", ui, 0, 0, 0, 0);
+            paint.popAnimator = Kit.Animator(pops.gameObject);
+            var clips = pops.gameObject.AddComponent<Kit.PopClips>();
+            Image bg = Kit.Image("bg", Kit.Rect("SavePicturePop", pops, 0, 0, 0, 0), 0, 0, 700, 900);
             RawImage shot = Kit.Rect("RawImage", bg.transform, 0, 50, 512, 512).gameObject.AddComponent<RawImage>();
             Kit.Rect("line", shot.transform, 0, 0, 512, 512).gameObject.AddComponent<RawImage>();
             Kit.Button("save", bg.transform, 150, -350, paint, "SaveImage");
             Kit.Button("close", bg.transform, -150, -350, paint, "HideSavePicturePop");
-            clips.message = Kit.Image("MessagePop", clips.transform, 0, 0, 700, 500).gameObject;
-            Kit.Button("yes", clips.message.transform, 150, -150, paint, "BackToMainMenu");
-            Kit.Button("no", clips.message.transform, -150, -150, paint, "HideMessagePop");
+            Image message = Kit.Image("MessagePop", pops, 0, 0, 700, 500);
+            Kit.Button("yes", message.transform, 150, -150, paint, "BackToMainMenu");
+            Kit.Button("no", message.transform, -150, -150, paint, "HideMessagePop");
             clips.LateUpdate();
 
             paint.Loading = Kit.Image("Loading", ui, 0, 0, Screen.width, Screen.height).gameObject;
