@@ -83,7 +83,7 @@ namespace Tests
         public void StickerMode_DrawsNothing_StickerButtonPlacesSticker_ColourButtonSetsColour()
         {
             Play.Start("FreeDraw");
-            Play.Run("click Canvas/modes/Sticker", "drag 300 900 600 1200", "wait 0.1");
+            Play.Run("tap 300 900", "click Canvas/modes/Sticker", "drag 300 900 600 1200", "wait 0.1"); // a tap before ends no stroke
             Assert.Empty(Strokes);
             Assert.True(!Active("Canvas/colorPanel") && Active("Canvas/stickerPanel") && Active("Canvas/pointer") && !Active("Canvas/board/magicModeBG"));
             Play.Run("click Canvas/stickerPanel/content/stickerBtn(Clone)");

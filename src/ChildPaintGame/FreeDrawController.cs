@@ -239,6 +239,7 @@ namespace ChildPaintGame
 			{
 				Destroy(currentLineRenderer.gameObject);
 				currentLineRenderer = null;
+				isDrawing = false;
 			}
 			else
 			{
