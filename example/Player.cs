@@ -10,7 +10,7 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// Plays the typed commands: click PATH, tap X Y, drag X1 Y1 X2 Y2, key NAME, wait SECONDS, show [PATH], quit.
+    /// Plays the typed commands: click PATH, tap X Y, drag X1 Y1 X2 Y2, pinch X Y D1 D2, key NAME, wait SECONDS, show [PATH], quit.
     /// Points are screen pixels; a press lasts a frame, a drag moves over several.
     /// </summary>
     public class Player
@@ -52,6 +52,9 @@ namespace Example
                 case "drag":
                     Drag(new Vector2(F(1), F(2)), new Vector2(F(3), F(4)));
                     break;
+                case "pinch":
+                    Pinch(new Vector2(F(1), F(2)), F(3), F(4));
+                    break;
                 case "key":
                     Input.HostPressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
                     Host.Frame();
@@ -65,7 +68,7 @@ namespace Example
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("commands: click PATH, tap X Y, drag X1 Y1 X2 Y2, key NAME, wait SECONDS, show [PATH], quit");
+                    output.WriteLine("commands: click PATH, tap X Y, drag X1 Y1 X2 Y2, pinch X Y D1 D2, key NAME, wait SECONDS, show [PATH], quit");
                     break;
             }
             return !Host.QuitRequested;
@@ -85,7 +88,26 @@ namespace Example
                 }
             }
             Input.HostTouchUp(0);
+            Host.RunFrames(2); // the release frame, then one without any touch
+        }
+
+        /// <summary>Two fingers on a level line centred on centre, from apart, going down a frame apart, moved to to apart over ten frames, up.</summary>
+        public static void Pinch(Vector2 centre, float from, float to)
+        {
+            Input.HostTouchDown(0, centre - new Vector2(from / 2, 0));
             Host.Frame();
+            Input.HostTouchDown(1, centre + new Vector2(from / 2, 0));
+            Host.Frame();
+            for (int i = 1; i <= 10; i++)
+            {
+                Vector2 half = new Vector2(Mathf.Lerp(from, to, i / 10f) / 2, 0);
+                Input.HostTouchMove(0, centre - half);
+                Input.HostTouchMove(1, centre + half);
+                Host.Frame();
+            }
+            Input.HostTouchUp(0);
+            Input.HostTouchUp(1);
+            Host.RunFrames(2);
         }
 
         /// <summary>The active scene and the active objects below path (every root when null), with what each shows.</summary>

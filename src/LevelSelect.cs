@@ -31,6 +31,7 @@ public class LevelSelect : MonoBehaviour
             GameObject.Find("Image").GetComponent<RectTransform>().localScale = new Vector3(0.85f, 0.85f, 0.85f);
         }
         StartCoroutine(InitImage());
+        StartCoroutine(LoadCurrrSprite());
 
         if (Config.sharedConfig.GameMode == GameMode.ColorBlock)
         {
@@ -95,13 +96,11 @@ public class LevelSelect : MonoBehaviour
         yield return new WaitForFixedUpdate();
         if (Config.sharedConfig.GameMode == GameMode.ColorBlock)
         {
-            // Capacity is the size of the list's storage, not the number of levels, so it can be
-            // larger than Count.
-            Config.sharedConfig.NLevelsInTheme = LevelManager.Instance.ColorBlockAlbums[Config.sharedConfig.CurrentTheme].Levels.Capacity;
+            Config.sharedConfig.NLevelsInTheme = LevelManager.Instance.ColorBlockAlbums[Config.sharedConfig.CurrentTheme].Levels.Count;
             
         }else if (Config.sharedConfig.GameMode == GameMode.Classic)
         {
-			Config.sharedConfig.NLevelsInTheme = LevelManager.Instance.ClassicAlbums[Config.sharedConfig.CurrentTheme].Levels.Capacity;
+			Config.sharedConfig.NLevelsInTheme = LevelManager.Instance.ClassicAlbums[Config.sharedConfig.CurrentTheme].Levels.Count;
         }
         UpdateLevelText();
 		
@@ -114,14 +113,13 @@ public class LevelSelect : MonoBehaviour
     {
         if (Config.sharedConfig.GameMode == GameMode.ColorBlock)
         {
-            // Here the theme and level start at 1, unlike GamePage, which uses them as 0-based
-            // indexes.
-            CBLevel currLevel = LevelManager.Instance.ColorBlockAlbums[Config.sharedConfig.CurrentTheme - 1].Levels[Config.sharedConfig.CurrentLevel - 1];
+            // The theme and level start at 0, as GamePage reads them.
+            CBLevel currLevel = LevelManager.Instance.ColorBlockAlbums[Config.sharedConfig.CurrentTheme].Levels[Config.sharedConfig.CurrentLevel];
             image.sprite = currLevel.Pic;
         }
         else if (Config.sharedConfig.GameMode == GameMode.Classic)
         {
-            ClassicLevel currLevel = LevelManager.Instance.ClassicAlbums[Config.sharedConfig.CurrentTheme - 1].Levels[Config.sharedConfig.CurrentLevel - 1];
+            ClassicLevel currLevel = LevelManager.Instance.ClassicAlbums[Config.sharedConfig.CurrentTheme].Levels[Config.sharedConfig.CurrentLevel];
             image.sprite = currLevel.Pic;
         }
     }
@@ -135,11 +133,11 @@ public class LevelSelect : MonoBehaviour
     {
         SoundManager.instance.PlayBtnSound();
 
-        // The level number wraps around: next after the last level goes to 1, and previous before
-        // 1 goes to the last.
-        if (Config.sharedConfig.CurrentLevel == Config.sharedConfig.NLevelsInTheme)
+        // The level number wraps around: next after the last level goes to 0, and previous before
+        // 0 goes to the last.
+        if (Config.sharedConfig.CurrentLevel == Config.sharedConfig.NLevelsInTheme - 1)
         {
-            Config.sharedConfig.CurrentLevel = 1;
+            Config.sharedConfig.CurrentLevel = 0;
         }
         else
         {
@@ -151,9 +149,9 @@ public class LevelSelect : MonoBehaviour
     {
         SoundManager.instance.PlayBtnSound();
 
-        if (Config.sharedConfig.CurrentLevel == 1)
+        if (Config.sharedConfig.CurrentLevel == 0)
         {
-			Config.sharedConfig.CurrentLevel = Config.sharedConfig.NLevelsInTheme;
+			Config.sharedConfig.CurrentLevel = Config.sharedConfig.NLevelsInTheme - 1;
         }
         else
         {

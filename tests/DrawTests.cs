@@ -142,7 +142,7 @@ namespace Tests
         public void GlowStroke_DrawsMirroredCopiesInOneRandomColour_ButtonPressDrawsNothing()
         {
             Play.Start("Glow");
-            Play.Run("click Canvas/mode", "click Canvas/mode", "click Canvas/mode", "drag 740 1160 840 1260", "wait 0.1");
+            Play.Run("click Canvas/mode", "click Canvas/mode", "click Canvas/mode", "drag 740 1160 840 1260");
             LineRenderer[] lines = GlowLines;
             Near(lines.Select(l => l.GetPosition(0)), 200, 200, -200, 200, -200, -200, 200, -200);
             Near(lines.Select(l => l.GetPosition(l.positionCount - 1)), 300, 300, -300, 300, -300, -300, 300, -300);
@@ -162,7 +162,7 @@ namespace Tests
             Host.RunFrames(2);
             Near(new[] { GlowLines[4].GetPosition(0) }, 100, 0);
             Assert.Equal(5, GlowLines.Length);
-            Play.Run("tap 1010 1820", "wait 0.1");
+            Play.Run("tap 1010 1820");
             Assert.Equal(5, GlowLines.Length);
             Assert.Equal("x2", Glow.nPathPerStrokeText.text);
         }
@@ -179,7 +179,7 @@ namespace Tests
         public void GlowClearAll_DestroysEveryLine_BackOpensMainMenu()
         {
             Play.Start("Glow");
-            Play.Run("click Canvas/mode", "drag 740 1160 840 1260", "wait 0.1", "drag 600 500 700 400", "wait 0.1");
+            Play.Run("click Canvas/mode", "drag 740 1160 840 1260", "drag 600 500 700 400");
             Assert.Equal(4, GlowLines.Length);
             Play.Run("click Canvas/clear");
             Assert.Empty(GlowLines);

@@ -121,14 +121,9 @@ namespace Tests
             Assert.Equal((4f, Vector3.zero), (Scaler.localScale.x, Scaler.localPosition));
             Assert.Equal(15f, line.startWidth, 3);
 
-            Input.HostTouchDown(0, new Vector2(440, 960));
-            Host.Frame();
-            Input.HostTouchDown(1, new Vector2(640, 960));
-            Host.Frame();
-            foreach (var (x, scale) in new[] { (840, 8f), (4000, 48f) })
+            foreach (var (pinch, scale) in new[] { ("200 400", 8f), ("400 200", 4f), ("200 4000", 48f) })
             {
-                Input.HostTouchMove(1, new Vector2(x, 960));
-                Host.Frame();
+                Play.Run("pinch 540 960 " + pinch);
                 Assert.Equal(scale, Scaler.localScale.x, 3);
             }
         }

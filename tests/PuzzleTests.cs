@@ -88,13 +88,17 @@ namespace Tests
             Play.Run("click Canvas/back");
             Assert.Equal("ThemeSelect", Host.ActiveScene);
 
-            (Cfg.CurrentTheme, Cfg.CurrentLevel) = (2, 10);
-            Host.LoadScene("LevelSelect");
-            Host.Frame();
+            // The picker's preview follows the level picked from the list, after the board.
+            Play.Start("LevelSelect");
+            Play.Run("wait 0.2");
+            Assert.Equal("jigsaw1-1", Pic("Image"));
+            Tap(19);
+            Play.Run("wait 0.5", "click Canvas/back", "wait 0.7");
+            Assert.Equal(("LevelSelect", "jigsaw2-10"), (Host.ActiveScene, Pic("Image")));
             foreach (var (cmd, level) in new[] { ("next", 1), ("next", 2), ("last", 1), ("last", 10) })
             {
                 Play.Run("click Canvas/" + cmd);
-                Assert.Equal((level, "jigsaw2-" + level), (Cfg.CurrentLevel, Pic("Image")));
+                Assert.Equal((level - 1, "jigsaw2-" + level), (Cfg.CurrentLevel, Pic("Image")));
             }
         }
 
