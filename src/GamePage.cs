@@ -317,7 +317,7 @@ public class GamePage : MonoBehaviour
             // Scaled by 100 so that one sprite unit, at the default 100 pixels per unit, matches
             // one canvas pixel.
             dividedPieceTransform.localScale = new Vector3(1 * 100, 1 * 100, 1 * 100);
-            dividedPieceTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0, partWidth);
+            dividedPieceTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0, partWidth);
             dividedPieceTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, 0, partHeight);
             // Moves mask coordinates to a position relative to the centre of the 512-pixel board.
             // For example, x 10 becomes -246.

@@ -20,7 +20,7 @@ public class LevelSelect1 : MonoBehaviour {
             if (i == 0)
                 album.transform.localPosition = new Vector3(-width / 2 + 256 + 4, 0, albumPrefab.transform.position.z);
             else
-                album.transform.localPosition = new Vector3(-width / 2 + (256 + 130) * i, 0, albumPrefab.transform.position.z);
+                album.transform.localPosition = new Vector3(-width / 2 + 256 + 4 + (256 + 130) * i, 0, albumPrefab.transform.position.z);
             album.transform.localScale = new Vector3(1, 1, 1);
 
             ClassicLevel currLevel = LevelManager.Instance.ClassicAlbums[JigsawPro.Config.sharedConfig.CurrentTheme - 1].Levels[i];

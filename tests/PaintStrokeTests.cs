@@ -96,6 +96,13 @@ namespace Tests
             Assert.Equal(count, Strokes.Single().positionCount);
             Play.Run("drag 400 700 600 700");
             Assert.Equal(new[] { 10, 11 }, Strokes.Select(l => l.sortingOrder));
+            // A third finger: the first one's next move starts a new stroke there.
+            Step(() => Input.HostTouchDown(0, new Vector2(400, 600)));
+            Step(() => Input.HostTouchMove(0, new Vector2(450, 600)));
+            Step(() => Input.HostTouchDown(1, new Vector2(700, 1000)));
+            Step(() => Input.HostTouchDown(2, new Vector2(800, 1000)));
+            Step(() => Input.HostTouchMove(0, new Vector2(550, 600)));
+            Assert.Equal((4, 550f), (Strokes.Length, Mathf.Round(Strokes.Last().GetPosition(0).x + 540)));
         }
 
         [Fact]

@@ -86,7 +86,7 @@ namespace Tests
         public void Fill_TappedColour_TapOutside_LayerRules()
         {
             Open();
-            Play.Run("tap 540 1400", "tap 150 960");
+            Play.Run("tap 540 1400", "tap 150 960", Tap(104, 38)); // outside, then on the black outline
             Assert.Empty(Ops);
             Color32[] picture = Picture();
             Play.Run(Tap(64, 82));

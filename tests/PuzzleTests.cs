@@ -84,7 +84,7 @@ namespace Tests
             Transform[] albums = Items("Canvas/albums");
             Assert.Equal((10, 10), (albums.Length, Cfg.NLevelsInTheme));
             for (int i = 0; i < 10; i++)
-                Assert.Equal((i == 0 ? -1735 : -1995 + 386 * i, "jigsaw1-" + (i + 1)), ((int)albums[i].localPosition.x, albums[i].GetComponent<Image>().sprite.name));
+                Assert.Equal((-1735 + 386 * i, "jigsaw1-" + (i + 1)), ((int)albums[i].localPosition.x, albums[i].GetComponent<Image>().sprite.name));
             Play.Run("click Canvas/back");
             Assert.Equal("ThemeSelect", Host.ActiveScene);
 

@@ -63,8 +63,8 @@ namespace ChildPaintGame
                 var id = item.id;
 
                 // Copying id into a local gives each lambda its own value; capturing a shared loop
-                // variable would not.
-                item.GetComponent<Button>().onClick.AddListener(() => { StartCoroutine(MoveItem(id)); });
+                // variable would not. A tap during a move stops it, so one move runs at a time.
+                item.GetComponent<Button>().onClick.AddListener(() => { if (curId == id) return; StopAllCoroutines(); StartCoroutine(MoveItem(id)); });
             }
         }
 
@@ -151,6 +151,7 @@ namespace ChildPaintGame
             // Tapping the already centred item does nothing.
             if (curId == id) yield break;
             var curAngle = list_item[id].currAngle;
+            var centredId = curId;
             yield return new WaitUntil(() => {
                 // Items past 180 move up toward 360, others move down toward 0, so the tapped item
                 // always takes the shorter way to the centre.
@@ -172,10 +173,10 @@ namespace ChildPaintGame
 
                 foreach (var item in list_item)
                 {
-                    if (item.currAngle < intervalAngle / 2 || (360 - item.currAngle + 360) % 360 < intervalAngle / 2)
+                    if (item.gameObject.activeSelf && item.id != centredId && (item.currAngle < intervalAngle / 2 || (360 - item.currAngle + 360) % 360 < intervalAngle / 2))
                     {
-                        // The sound plays on every frame that any item sits in the centre band,
-                        // not once per arrival.
+                        // The sound plays once each time another shown item reaches the centre band.
+                        centredId = item.id;
                         SoundManager.instance.PlayBtnSound2();
                     }
                 }
@@ -220,7 +221,7 @@ namespace ChildPaintGame
             UpdateNextItem(curItem, updateItemNum);
             foreach (var item in list_item)
             {
-                if (item.gameObject.activeSelf && (item.currAngle < intervalAngle / 2 || (360 - item.currAngle) % 360 < intervalAngle / 2))
+                if (item.gameObject.activeSelf && item.id != curId && (item.currAngle < intervalAngle / 2 || (360 - item.currAngle) % 360 < intervalAngle / 2))
                 {
                     curId = item.id;
                     SoundManager.instance.PlayBtnSound2();
@@ -232,8 +233,8 @@ namespace ChildPaintGame
         {
             UpdateItemPos(curId);
             var item = list_item[curId];
-            // Invoking the centred button's click runs MoveItem for it, which returns at once
-            // because its id already equals curId.
+            // Invoking the centred button's click starts no move, because its id already equals
+            // curId.
             item.GetComponent<Button>().onClick.Invoke();
         }
     }

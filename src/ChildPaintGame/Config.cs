@@ -102,7 +102,7 @@ namespace ChildPaintGame
             ColorDict.Add("Vivid Tangerine", new Color(1f * 255f / 255f, 1f * 153f / 255f, 1f * 128f / 255f));
             ColorDict.Add("Macaroni and Cheese", new Color(1f * 255f / 255f, 1f * 185f / 255f, 1f * 123f / 255f));
             ColorDict.Add("Mango Tango", new Color(1f * 231f / 255f, 1f * 114f / 255f, 1f * 0f / 255f));
-            ColorDict.Add("Banana Mania", new Color(1f * 251f / 255f, 1f * 123f / 255f, 1f * 178f / 255f));
+            ColorDict.Add("Banana Mania", new Color(1f * 251f / 255f, 1f * 231f / 255f, 1f * 178f / 255f));
             ColorDict.Add("Dandelion", new Color(1f * 254f / 255f, 1f * 216f / 255f, 1f * 93f / 255f));
             ColorDict.Add("Canary", new Color(1f * 255f / 255f, 1f * 255f / 255f, 1f * 153f / 255f));
             ColorDict.Add("Inchworm", new Color(1f * 175f / 255f, 1f * 227f / 255f, 1f * 19f / 255f));

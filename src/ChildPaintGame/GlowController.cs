@@ -274,6 +274,8 @@ namespace ChildPaintGame
 
 			foreach (GameObject operationRenderer in HistoryOperations)
 			{
+				// Each line has its own material, made when it was drawn.
+				Destroy(operationRenderer.GetComponent<LineRenderer>().material);
 				Destroy(operationRenderer);
 			}
 

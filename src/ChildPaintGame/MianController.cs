@@ -561,6 +561,7 @@ namespace ChildPaintGame
             albumPanel.SetActive(false);
             myWorkPanel.SetActive(true);
             isMyWorkPanelShow = true;
+            Config.sharedConfig.isSaveNewTexture = false;
             newImage.SetActive(false);
             newImage.gameObject.transform.eulerAngles = Vector3.zero;
             // Disabling the animator stops it from turning the badge again after its rotation has

@@ -46,8 +46,11 @@ namespace ChildPaintGame
             {
                 var id = item.id;
                 
+                // A tap during a move stops it, so one move runs at a time.
                 item.GetComponent<Button>().onClick.AddListener(() =>
                 {
+                    if (curId == id) return;
+                    StopAllCoroutines();
                     StartCoroutine(MoveItem(id));
                 });
             }
@@ -238,8 +241,8 @@ namespace ChildPaintGame
         {
             UpdateItemPos(curId);
             var item = list_item[curId];
-            // Invoking the centred button's click runs MoveItem for it, which returns at once
-            // because its id already equals curId.
+            // Invoking the centred button's click starts no move, because its id already equals
+            // curId.
             item.GetComponent<Button>().onClick.Invoke();
         }
     }

@@ -402,7 +402,8 @@ namespace ChildPaintGame
                 // regions.
                 VectorUtils.FillMesh(meshFilter.mesh, paths, 1f);
                 // The mesh's origin is at its top-left, so it is shifted by half the picture to
-                // centre it.
+                // centre it, once InitPicture has set Width and Height.
+                yield return new WaitUntil(() => loadHistory == true);
                 meshFilter.gameObject.transform.localPosition = new Vector3(-(Config.sharedConfig.Width / 2), Config.sharedConfig.Height / 2, 0);
 
                 // For a new picture the loading screen is hidden here. Otherwise InitHistory hides
@@ -440,6 +441,7 @@ namespace ChildPaintGame
                 currentOrder++;
                 HistoryOperations.Add(NewImageElement);
             }
+            www.Dispose();
             Loading.SetActive(false);
         }
         public void OnColorSelected(GameObject sender)
@@ -869,7 +871,8 @@ namespace ChildPaintGame
                 twoFingerDragOffset = ((ImageScaler.transform as RectTransform).anchoredPosition - subjectP0p)/ImageScaler.transform.localScale.x;
             }
             // Any finger other than the first ends the stroke in progress and records it in
-            // history, so a pinch does not keep drawing.
+            // history, so a pinch does not keep drawing; OnDrag starts a new one if the first
+            // finger still draws.
             if (eventData.pointerId > 0)
             {
                 if (currentLineRenderer != null)
@@ -878,6 +881,7 @@ namespace ChildPaintGame
                     currentOrder++;
                 }
                 currentLineRenderer = null;
+                isDrawingLine = false;
             }
         }
         public void OnPointerUp(PointerEventData eventData)
@@ -906,7 +910,7 @@ namespace ChildPaintGame
                     if (fillColor.a <= 1 && fillColor.r <= 1 && fillColor.g <= 1 && fillColor.b <= 1)
                         Debug.Log("你选中的颜色是透明色");
                     //判断跳过黑色
-                    else if (fillColor.a <= 1 && fillColor.r == 0 && fillColor.g == 0 && fillColor.b == 0)
+                    else if (fillColor.a == 255 && fillColor.r == 0 && fillColor.g == 0 && fillColor.b == 0)
                     {
                         Debug.Log("你选中的颜色是黑色");
                         return;
@@ -1007,9 +1011,8 @@ namespace ChildPaintGame
             {
                 int i = (int)((beginDragPos.x / Canvas.transform.localScale.x - Canvas.transform.position.x - ImageScaler.transform.localPosition.x) / scale + Config.sharedConfig.Width / 2);
                 int j = (int)((beginDragPos.y / Canvas.transform.localScale.y - Canvas.transform.position.y - ImageScaler.transform.localPosition.y) / scale + Config.sharedConfig.Height / 2);
-                // Checks only the flat index, so a point past the right edge wraps onto the next
-                // row instead of being rejected.
-                if (i + j * Config.sharedConfig.Width < 0 || i + j * Config.sharedConfig.Width >= Config.sharedConfig.Width * Config.sharedConfig.Height)
+                // A start outside the picture is refused, as a fill tap is.
+                if (i < 0 || i >= Config.sharedConfig.Width || j < 0 || j >= Config.sharedConfig.Height)
                 {
                     isDrawingLine = false;
                     return;
