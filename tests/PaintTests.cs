@@ -10,7 +10,7 @@ using Path = System.IO.Path;
 
 namespace Tests
 {
-    /// <summary>Issues 7 and 9: the paint scene loading, filling, zooming, undoing, saving and going back.</summary>
+    /// <summary>The paint scene loading, filling, zooming, undoing, saving and going back.</summary>
     public class PaintTests
     {
         static Config C => Config.sharedConfig;
@@ -183,10 +183,10 @@ namespace Tests
         }
 
         [Fact]
-        public void TransmitNum1_RoundsSecondsUpToTwenty()
+        public void RoundUpToTwenty_RoundsSecondsUpToTwenty()
         {
             object paint = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(PaintController));
-            MethodInfo round = typeof(PaintController).GetMethod("transmitNum1", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo round = typeof(PaintController).GetMethod("RoundUpToTwenty", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.Equal(new object[] { 0, 20, 40, 40, 60 }, new[] { 0.4, 1, 40, 40.5, 41.3 }.Select(s => round.Invoke(paint, new object[] { s })));
         }
     }

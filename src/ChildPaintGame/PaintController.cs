@@ -109,7 +109,7 @@ namespace ChildPaintGame
             entryTime = DateTime.Now;
 
             //部分平板缩放
-            if ((float)Screen.height / (float)Screen.width <= 1.6f)
+            if ((float)Screen.height / Screen.width <= 1.6f)
             {
                 colorCircleScrollRect.transform.parent.GetComponent<RectTransform>().localScale = new Vector3(0.9f, 0.9f, 1);
                 colorCircleScrollRect.transform.parent.Find("bg").GetComponent<RectTransform>().localScale = new Vector3(1.12f, 1f, 1);
@@ -163,7 +163,7 @@ namespace ChildPaintGame
                 curStickSprite = stickerSprites[0];
             }
             //初始化颜料选择按钮
-            int i1 = 0;
+            int index = 0;
             // With an empty ColorDict the template stays selected and its colour becomes the
             // current colour.
             SelectedColorButton = ColorTemplate;
@@ -173,14 +173,14 @@ namespace ChildPaintGame
                 Color aColor = colorPair.Value;
                 // The first colour reuses the template button itself. Only the rest are cloned,
                 // which keeps the count equal to ColorDict.
-                GameObject newButton = i1 == 0 ? ColorTemplate : Instantiate(ColorTemplate, colorSelectPanel.transform.GetChild(0));//实例工具位置顺序
+                GameObject newButton = index == 0 ? ColorTemplate : Instantiate(ColorTemplate, colorSelectPanel.transform.GetChild(0));//实例工具位置顺序
                 Button btn = newButton.GetComponent<Button>();
                 Image img = newButton.GetComponent<Image>();
                 Item item = newButton.GetComponent<Item>();
                 colorCircleScrollRect.list_item.Add(item);
                 img.color = aColor;
                 newButton.transform.localScale = Vector3.one;
-                i1++;
+                index++;
             }
             Config.sharedConfig.currentColor = SelectedColorButton.GetComponent<Image>().color;
             if (Config.sharedConfig.Mode == GameMode.Sticker)
@@ -262,7 +262,7 @@ namespace ChildPaintGame
                 // scale 0.5, or 0.45 on the wider screens, and maxScale becomes 12 times that (6
                 // or 5.4).
                 scale = 512f / Config.sharedConfig.Width;
-                if ((float)Screen.height / (float)Screen.width <= 1.6f)
+                if ((float)Screen.height / Screen.width <= 1.6f)
                 {
                     scale *= 0.9f;
                     ImageScaler.transform.localPosition = new Vector3(0, 100f, 0);
@@ -629,29 +629,29 @@ namespace ChildPaintGame
             FreeLineTemplate.material.mainTexture = newTexture;
         }
 
-        private int transmitNum1(double i)
+        private int RoundUpToTwenty(double seconds)
         {
             // Rounds the number of seconds up to the next multiple of 20 so the analytics value
             // falls into coarse buckets. For example, 41.3 gives 60 and 40 stays 40. The remainder
             // test uses the truncated integer, so 40.5 also returns 40.
-            int num = (int)i % 20;
-            double num2;
-            if (num == 0)
+            int remainder = (int)seconds % 20;
+            double rounded;
+            if (remainder == 0)
             {
-                num2 = i;
+                rounded = seconds;
             }
             else
             {
-                num2 = (Math.Floor((double)i / (double)20) + (double)1) * (double)20;
+                rounded = (Math.Floor(seconds / 20) + 1) * 20;
             }
-            return (int)num2;
+            return (int)rounded;
         }
         public void BackToMainMenu()
         {
             Config.sharedConfig.isPenAndStickerLoaded = false;
             SoundManager.instance.PlayBtnSound();
             TimeSpan usageTime = (DateTime.Now - entryTime);
-            usageTime = new TimeSpan(0, 0, transmitNum1(usageTime.TotalSeconds));
+            usageTime = new TimeSpan(0, 0, RoundUpToTwenty(usageTime.TotalSeconds));
             Analytics.Event("paintingTime", usageTime.ToString());
             Analytics.Event("backToMenu", Config.sharedConfig.Mode.ToString());
             SceneManager.LoadScene("MainMenu", LoadSceneMode.Single);
@@ -803,8 +803,7 @@ namespace ChildPaintGame
             camera.targetTexture = null;
             RenderTexture.active = null;
             Destroy(rt);
-            string textureUrl = String.Empty;
-            textureUrl = "file:///" + Application.persistentDataPath + "/" + Config.sharedConfig.albumFolder + "_" + Config.sharedConfig.textureName + "_line.png";
+            string textureUrl = "file:///" + Application.persistentDataPath + "/" + Config.sharedConfig.albumFolder + "_" + Config.sharedConfig.textureName + "_line.png";
             using (WWW www = new WWW(textureUrl))
             {
                 yield return www;
@@ -824,7 +823,7 @@ namespace ChildPaintGame
         {
             //screenShot获取失败，界面卡死
             if (screenShot == null) return;
-            byte[] bytes2 = screenShot.EncodeToPNG();
+            byte[] bytes = screenShot.EncodeToPNG();
             // The history key is registered only once. Saving again overwrites the same file
             // index.
             if (!Config.sharedConfig.HistoryImages.Contains(Config.sharedConfig.albumFolder + "_" + Config.sharedConfig.textureName + "_" + Config.sharedConfig.historyIndex))
@@ -834,7 +833,7 @@ namespace ChildPaintGame
                 Config.sharedConfig.HistoryImages = historyImages;
                 Config.sharedConfig.SetHistoryIndex(Config.sharedConfig.albumFolder + "_" + Config.sharedConfig.textureName, Config.sharedConfig.historyIndex);
             }
-            File.WriteAllBytes(Application.persistentDataPath + "/" + Config.sharedConfig.albumFolder + "_" + Config.sharedConfig.textureName + "_history_" + Config.sharedConfig.historyIndex + ".png", bytes2);
+            File.WriteAllBytes(Application.persistentDataPath + "/" + Config.sharedConfig.albumFolder + "_" + Config.sharedConfig.textureName + "_history_" + Config.sharedConfig.historyIndex + ".png", bytes);
             Debug.Log("保存历史记录");
             Config.sharedConfig.isSaveNewTexture = true;
             HideSavePicturePop();
@@ -923,7 +922,7 @@ namespace ChildPaintGame
                     {
                         GameObject NewImageElement = Instantiate(FillingTemplate.gameObject, HistoryBack.gameObject.transform);
                         currentFillingPanel = NewImageElement.GetComponent<Image>();
-                        currentFillingPanel.sprite = Sprite.Create(new Texture2D(Config.sharedConfig.Width, Config.sharedConfig.Height), new Rect(0.0f, 0.0f, (float)Config.sharedConfig.Width, (float)Config.sharedConfig.Height), new Vector2(0.0f, 0.0f));
+                        currentFillingPanel.sprite = Sprite.Create(new Texture2D(Config.sharedConfig.Width, Config.sharedConfig.Height), new Rect(0.0f, 0.0f, Config.sharedConfig.Width, Config.sharedConfig.Height), new Vector2(0.0f, 0.0f));
                         currentFillingPanel.gameObject.GetComponent<Canvas>().sortingOrder = currentOrder;
                         currentOrder++;
                         nFillingColor = 0;
