@@ -279,7 +279,7 @@ public class GamePage : MonoBehaviour
             for (int countHeight = 0; countHeight < maskSprite.texture.height; countHeight++)
             {
                 pixelColor = maskSprite.texture.GetPixel(countWidth, countHeight);
-                bool flag = false;
+                bool isPartColor = false;
 
                 for (int i = 0; i < nParts; i++)
                 {
@@ -293,13 +293,13 @@ public class GamePage : MonoBehaviour
                             partBlockHeightMin[i] = countHeight;
                         if (countHeight > partBlockHeightMax[i])
                             partBlockHeightMax[i] = countHeight;
-                        flag = true;
+                        isPartColor = true;
                     }
                 }
-                // flag is never read after this, so this check has no effect on the result.
-                if (!flag && (pixelColor != Color.white))
+                // isPartColor is never read after this, so this check has no effect on the result.
+                if (!isPartColor && (pixelColor != Color.white))
                 {
-                    flag = true;
+                    isPartColor = true;
                 }
             }
         }
@@ -378,16 +378,16 @@ public class GamePage : MonoBehaviour
                 }
             }
         }
-        for (int path = 0; path < nParts; path++)
+        for (int part = 0; part < nParts; part++)
         {
-            GameObject dividedPiece = dividedPieces[path];
-            int partWidth = (partBlockWidthMax[path] - partBlockWidthMin[path]) + 1;
-            int partHeight = (partBlockHeightMax[path] - partBlockHeightMin[path]) + 1;
+            GameObject dividedPiece = dividedPieces[part];
+            int partWidth = (partBlockWidthMax[part] - partBlockWidthMin[part]) + 1;
+            int partHeight = (partBlockHeightMax[part] - partBlockHeightMin[part]) + 1;
             SpriteRenderer dividedRenderer = dividedPiece.AddComponent<SpriteRenderer>();
             // Apply must come before Sprite.Create so the pixels written above reach the GPU.
-            editPiece[path].Apply();
-            dividedRenderer.sprite = Sprite.Create(editPiece[path], new Rect(0, 0, partWidth, partHeight), new Vector2(0, 0));
-            dividedSprites[path] = dividedRenderer.sprite;
+            editPiece[part].Apply();
+            dividedRenderer.sprite = Sprite.Create(editPiece[part], new Rect(0, 0, partWidth, partHeight), new Vector2(0, 0));
+            dividedSprites[part] = dividedRenderer.sprite;
             Shadow shadow = dividedPiece.AddComponent<Shadow>();
             shadow.effectColor = new Color(0, 0, 0, 0.5f);
             shadow.effectDistance = new Vector2(5, -20);

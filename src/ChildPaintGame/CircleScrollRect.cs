@@ -39,10 +39,7 @@ namespace ChildPaintGame
         {
             // Layout waits until pens and stickers report loaded, so no button listeners exist
             // before then and taps do nothing.
-            yield return new WaitUntil(() => {
-                var i = true;
-                return (Config.sharedConfig.isPenAndStickerLoaded == i);
-            });
+            yield return new WaitUntil(() => Config.sharedConfig.isPenAndStickerLoaded);
 
             for (int i = 0; i < list_item.Count; i++)
             {

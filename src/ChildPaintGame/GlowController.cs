@@ -122,13 +122,11 @@ namespace ChildPaintGame
 			{
 
 				Vector3 worldPosition = Camera.allCameras[0].ScreenToWorldPoint(touchStart);
-				RaycastHit2D hit2D = Physics2D.Raycast(worldPosition, Vector2.zero);
 				TouchBegun(worldPosition);
 			}
 			else if (touchStart != Vector2.zero && lastTouchCount > 0)
 			{
 				Vector3 worldPosition = Camera.allCameras[0].ScreenToWorldPoint(touchStart);
-				RaycastHit2D hit2D = Physics2D.Raycast(worldPosition, Vector2.zero);
 				TouchesMoved(worldPosition, worldPosition);
 			}
 			else if (lastTouchCount > 0 && touchCount == 0)
@@ -136,7 +134,6 @@ namespace ChildPaintGame
 
 				// On release the current position is zero, so the end uses the last position seen.
 				Vector3 worldPosition = Camera.allCameras[0].ScreenToWorldPoint(lastPoint);
-				RaycastHit2D hit2D = Physics2D.Raycast(worldPosition, Vector2.zero);
 				TouchesEnded(worldPosition, worldPosition);
 			}
 			else if (touchStart != Vector2.zero)
@@ -151,9 +148,8 @@ namespace ChildPaintGame
 		///触摸开始
 		void TouchBegun(Vector3 pos)
 		{
-			Vector3 pos2D = pos;
-			Debug.Log("点击位置 = " + pos2D);
-			RaycastHit2D hit2D = Physics2D.Raycast(pos2D, Vector2.zero);
+			Debug.Log("点击位置 = " + pos);
+			RaycastHit2D hit2D = Physics2D.Raycast(pos, Vector2.zero);
 			// A press that hits a 2D collider (a button) starts no stroke and drops the current
 			// paths, so the moves that follow draw nothing.
 			if (hit2D)

@@ -98,9 +98,9 @@ namespace ChildPaintGame
 
                     DateTime Last = Convert.ToDateTime(PlayerPrefs.GetString("DayAction"));
                     TimeSpan Interval = Convert.ToDateTime(DayAction) - Last;
-                    Int32 ablut = Interval.Days;
+                    Int32 days = Interval.Days;
 
-                    if (ablut > 0)
+                    if (days > 0)
                     {
                         Config.sharedConfig.DeleteLocalData();
                         PlayerPrefs.SetString("DayAction", DayAction);

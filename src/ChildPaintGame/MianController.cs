@@ -149,7 +149,7 @@ namespace ChildPaintGame
                     // Screens at or below a 1.6 height/width ratio, for example 1920/1200 = 1.6,
                     // are wide enough that the album buttons are shrunk to 80% and the grid's
                     // vertical spacing is made negative to pull the rows together.
-                    if ((float)Screen.height / (float)Screen.width <= 1.6)
+                    if ((float)Screen.height / Screen.width <= 1.6)
                     {
                         foreach (KeyValuePair<string, Button> item in dict_AlbumBtn)
                         {
@@ -464,7 +464,7 @@ namespace ChildPaintGame
                             historyItemList[index].name = historyImages[i];
                             historyItemList[index].item.GetComponent<Button>().onClick.RemoveAllListeners();
 
-                            int num = System.Convert.ToInt32(historyName_Array[2]);
+                            int savedIndex = System.Convert.ToInt32(historyName_Array[2]);
                             historyItemList[index].item.transform.Find("mask/history").GetComponent<RawImage>().texture = www.texture;
                             if (lineTexture != null)
                             {
@@ -477,7 +477,7 @@ namespace ChildPaintGame
                                 Config.sharedConfig.ImageUrl = Config.sharedConfig.assetsPath + "/" + Config.sharedConfig.albumFolder + "/" + Config.sharedConfig.textureName + "_color.png";
                                 Config.sharedConfig.svgUrl = Config.sharedConfig.assetsPath + "/" + Config.sharedConfig.albumFolder + "/" + Config.sharedConfig.textureName + "_svg.svg";
                                 Config.sharedConfig.isNewTexture = false;
-                                Config.sharedConfig.historyIndex = num;
+                                Config.sharedConfig.historyIndex = savedIndex;
                                 popAnim.gameObject.transform.Find("HistoryPop/bg/history").GetComponent<RawImage>().texture = historyItemList[index].item.transform.Find("mask/history").GetComponent<RawImage>().texture;
                                 popAnim.gameObject.transform.Find("HistoryPop/bg/history/line").GetComponent<RawImage>().texture = historyItemList[index].item.transform.Find("mask/line").GetComponent<RawImage>().texture;
                                 historyObj = historyItemList[index];

@@ -35,7 +35,7 @@ namespace ChildPaintGame
         {
             // Wider screens (height/width at most 1.6, e.g. 1920x1200 gives 1.6) use 15 degree
             // spacing; this has to run before InitItemList uses intervalAngle.
-            if((float)Screen.height / (float)Screen.width <= 1.6)
+            if((float)Screen.height / Screen.width <= 1.6)
             {
                 intervalAngle = 15;
             }
