@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 13: the colouring board (GamePage.LoadColorBlocks, PuzzleModule's colour-block play, Retry).</summary>
+    /// <summary>The colouring board (GamePage.LoadColorBlocks, PuzzleModule's colour-block play, Retry).</summary>
     public class ColorBlockTests
     {
         static SpriteRenderer[] Dark => GameObject.Find("Canvas/BlackPuzzle").GetComponentsInChildren<SpriteRenderer>();

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 2's first tests: Config's lists kept in PlayerPrefs, and a stroke's Path.</summary>
+    /// <summary>Config's lists kept in PlayerPrefs, and a stroke's Path.</summary>
     public class ConfigAndPathTests
     {
         // A fresh run with fresh saves; a scene with no builder is empty.

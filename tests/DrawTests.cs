@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issues 10 and 11: the free-draw scene (FreeDrawController) and the glow scene (GlowController).</summary>
+    /// <summary>The free-draw scene (FreeDrawController) and the glow scene (GlowController).</summary>
     public class DrawTests
     {
         static FreeDrawController Draw => Object.FindObjectOfType<FreeDrawController>();

@@ -8,7 +8,7 @@ using Path = System.IO.Path;
 
 namespace Tests
 {
-    /// <summary>Issue 4: the home screen (HomeController) and the music menu (MusicGameMainMenu).</summary>
+    /// <summary>The home screen (HomeController) and the music menu (MusicGameMainMenu).</summary>
     public class HomeTests
     {
         static Button Btn(string path) => GameObject.Find(path).GetComponent<Button>();

@@ -9,7 +9,7 @@ using Path = System.IO.Path;
 
 namespace Tests
 {
-    /// <summary>MainMenu: album list, album pictures and locks, navigation, My Work (issues 5 and 6).</summary>
+    /// <summary>MainMenu: album list, album pictures and locks, navigation, My Work.</summary>
     public class MenuTests
     {
         static Config C => Config.sharedConfig;

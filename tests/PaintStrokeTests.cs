@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 8: the paint scene's modes, strokes, colours, carousels and stickers.</summary>
+    /// <summary>The paint scene's modes, strokes, colours, carousels and stickers.</summary>
     public class PaintStrokeTests
     {
         static PaintController Paint => Object.FindObjectOfType<PaintController>();

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 14 (level picker, album row) and 12 (jigsaw board).</summary>
+    /// <summary>The level picker, the album row and the jigsaw board.</summary>
     public class PuzzleTests
     {
         static Config Cfg => Config.sharedConfig;
