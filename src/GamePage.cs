@@ -279,7 +279,7 @@ public class GamePage : MonoBehaviour
             for (int countHeight = 0; countHeight < maskSprite.texture.height; countHeight++)
             {
                 pixelColor = maskSprite.texture.GetPixel(countWidth, countHeight);
-                bool isPartColor = false;
+                bool isMarked = false;
 
                 for (int i = 0; i < nParts; i++)
                 {
@@ -293,13 +293,13 @@ public class GamePage : MonoBehaviour
                             partBlockHeightMin[i] = countHeight;
                         if (countHeight > partBlockHeightMax[i])
                             partBlockHeightMax[i] = countHeight;
-                        isPartColor = true;
+                        isMarked = true;
                     }
                 }
-                // isPartColor is never read after this, so this check has no effect on the result.
-                if (!isPartColor && (pixelColor != Color.white))
+                // isMarked is never read after this, so this check has no effect on the result.
+                if (!isMarked && (pixelColor != Color.white))
                 {
-                    isPartColor = true;
+                    isMarked = true;
                 }
             }
         }
